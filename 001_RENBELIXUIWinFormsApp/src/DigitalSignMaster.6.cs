@@ -1,0 +1,578 @@
+using System;
+using System.Net.Http;
+using System.Windows.Forms;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography;
+using System.Collections.Generic;
+using System.Net;
+using System.Web.Script.Serialization;
+using RENBELIX.Application.Model;
+using RENBELIX.Application.Encryption;
+using System.Net.NetworkInformation;
+using Newtonsoft.Json;
+using RENBELIX.Application.Model.Ebill;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Security.Principal;
+
+namespace RENBELIX.UI.WinFormsApp
+{
+  public partial class DigitalSignMaster : Form, IObserver<AppParameters>
+  {
+
+    private void btnAction_Click(object sender, EventArgs e)
+    {
+      ApiValueObserable<AppParameters> d = this._startupAppParameters;
+      string certDetails = string.Empty;
+      string errorDetails = string.Empty;
+      try
+      {
+        if (!this.ValidateUtility())
+            return;                
+        string insertedRENBELIXSerialNumber;
+
+        certDetails = GetCertificateDetailsRunTime(this._clsWinRENBELIXParameters.RenbelixSerialNumber, out insertedRENBELIXSerialNumber);
+
+        if (certDetails != string.Empty && certDetails != "" && !certDetails.Contains("Error"))
+        {
+          if (!string.IsNullOrEmpty(certDetails) && this._clsWinRENBELIXParameters.RenbelixSerialNumber == certDetails)
+          {
+            this.lblProcessing3.Text = "Please wait.......";
+            this.lblProcessing3.Visible = true;
+            X509Certificate2 certificate = new X509Certificate2();
+  
+            (bool certificate_Status, string certificate_Message, X509Certificate2 certTempData) = this.LoadCertificate(this._clsWinRENBELIXParameters.RenbelixSerialNumber);
+            if (certificate_Status)
+            {
+              this.btnAction.Enabled = false;
+              certificate = certTempData;
+              HttpClient httpClient = new HttpClient();
+              byte[] numArray1 = (byte[]) null;
+              byte[] numArray2 = (byte[]) null;
+              byte[] fileBytes = (byte[]) null;
+              byte[] numArray3 = (byte[]) null;
+              string str1 = string.Empty;
+              string str2 = string.Empty;
+              string str3 = string.Empty;
+              this._appParameters.OutputFilePath = this._clsWinRENBELIXParameters.BaseAddress + "RENBELIXEnroll/ApplyCommonRENBELIX//";
+              string NameOfSignatories = string.Empty;
+              string DesignationOfSignatories = string.Empty;
+              if (Path.GetExtension(this._clsWinRENBELIXParameters.FileName).Trim().ToLower() == ".pdf")
+              {           
+                
+                ICommonRENBELIXData commonRenbelixData = (ICommonRENBELIXData) new SHAEncrypt();
+                List<RENBELIXCommonData> pdfSignedData = commonRenbelixData.GetPDFSignedData(certificate, this._clsWinRENBELIXParameters);
+
+                foreach (RENBELIXCommonData renbelixCommonData in pdfSignedData)
+                {
+                  numArray3 = renbelixCommonData.signedHash;
+                  numArray1 = renbelixCommonData.exponent;
+                  numArray2 = renbelixCommonData.modulus;
+                  fileBytes = renbelixCommonData.pubKeyBytesData;
+                }
+
+                this._clsWinRENBELIXParameters.SignedHash = numArray3;
+                this._clsWinRENBELIXParameters.Exponent = numArray1;
+                this._clsWinRENBELIXParameters.Modulus = numArray2;
+                CommonData commonData = new CommonData();
+                commonData.signedHash = numArray3;
+                commonData.exponent = numArray1;
+                commonData.modulus = numArray2;
+                commonData.strDigitalSignature = str1;
+                commonData.SessionID = this._clsWinRENBELIXParameters.SessionID;
+                commonData.ProcedureName = this._clsWinRENBELIXParameters.ProcedureName;
+                commonData.procedureParam = this._clsWinRENBELIXParameters.procedureParam;
+                commonData.WebClientIP = this._clsWinRENBELIXParameters.WebClientIP;
+                commonData.WinClientIP = this._clsWinRENBELIXParameters.WinClientIP;
+                commonData.MACAddress = this._clsWinRENBELIXParameters.MACAddress;
+                commonData.VPNIP = this._clsWinRENBELIXParameters.VPNIP;
+                commonData.FileID = this._clsWinRENBELIXParameters.FileID;
+                commonData.IsRENBELIXFileExists = this._clsWinRENBELIXParameters.IsRENBELIXFileExists;
+                commonData.fileName = this._clsWinRENBELIXParameters.FileName;
+                commonData.FolderName = this._clsWinRENBELIXParameters.FolderName;
+                commonData.UserId = this._clsWinRENBELIXParameters.UserId;
+                commonData.UserName = this._clsWinRENBELIXParameters.UserName;
+                commonData.ModuleName = this._clsWinRENBELIXParameters.ModuleName;
+                commonData.StatusID = this._clsWinRENBELIXParameters.StatusID;
+                commonData.FileBytes = fileBytes;
+                commonData.MachineName = Environment.MachineName;
+                commonData.WindowLoggedInUserName = Environment.UserName;
+                try
+                {
+                  string s = new JavaScriptSerializer().Serialize((object) commonData);
+                  HttpContent content = (HttpContent) new StringContent(s, Encoding.UTF8, "application/json");
+                  HttpResponseMessage result = httpClient.PostAsync(this._appParameters.OutputFilePath, content).Result;
+                  if (result.IsSuccessStatusCode)
+                  {
+                     SignatureApiResponse response = new JavaScriptSerializer().Deserialize<SignatureApiResponse>(result.Content.ReadAsStringAsync().Result);
+                      if (commonData.ModuleName == "Monthly Account Consolidation")
+                      {
+                        if (!string.IsNullOrEmpty(response.ResponseStatus) && response.ResponseStatus.Split(new char[1] { '~' })[0] == "1")
+                          this.ShowMessage(this.lblProcessing3, response.ResponseStatus.Split(new char[1] { '~' })[1].ToString());
+                        else
+                          this.ShowMessage(this.lblProcessing3, response.ResponseStatus); 
+                      }
+                      else
+                      {
+                        this.ShowMessage(this.lblProcessing3, response.ResponseStatus);
+                      }
+                  }
+                  else
+                  {
+                    int num = (int) MessageBox.Show("Server not responding. Please try after some time : " + result.StatusCode.ToString(), "Warning", MessageBoxButtons.OK);
+                    this.Close();
+                  }
+
+                  this._appParameters = (AppParameters) null;
+                }
+                catch (Exception ex)
+                {
+                  this._appParameters = (AppParameters) null;
+                  int num = (int) MessageBox.Show("Server not responding. Please try after some time : " + ex.Message, "Warning", MessageBoxButtons.OK);
+                }
+              }
+              else
+              {
+                ICommonRENBELIXData commonRenbelixData = (ICommonRENBELIXData) new SHAEncrypt();
+                List<RENBELIXCommonData> commonSignedData = commonRenbelixData.GetCommonSignedData(certificate, this._clsWinRENBELIXParameters);
+                (bool pin_Status, string pin_Message) = this.VerifyPin(certificate);
+                if (pin_Status)
+                {                  
+                  foreach (RENBELIXCommonData renbelixCommonData in commonSignedData)
+                  {
+                    numArray3 = renbelixCommonData.signedHash;
+                    numArray1 = renbelixCommonData.exponent;
+                    numArray2 = renbelixCommonData.modulus;
+                    fileBytes = renbelixCommonData.pubKeyBytesData;
+                    str1 = renbelixCommonData.strDigitalSignature;
+                  }
+
+                  this._clsWinRENBELIXParameters.SignedHash = numArray3;
+                  this._clsWinRENBELIXParameters.Exponent = numArray1;
+                  this._clsWinRENBELIXParameters.Modulus = numArray2;
+                  this._clsWinRENBELIXParameters.PubKeyBytesData = fileBytes;
+                  this._clsWinRENBELIXParameters.strDigitalSignature = str1;
+                  CommonData commonData = new CommonData();
+                  commonData.signedHash = numArray3;
+                  commonData.exponent = numArray1;
+                  commonData.modulus = numArray2;
+                  commonData.strDigitalSignature = str1;
+                  commonData.SessionID = this._clsWinRENBELIXParameters.SessionID;
+                  commonData.ProcedureName = this._clsWinRENBELIXParameters.ProcedureName;
+                  commonData.procedureParam = this._clsWinRENBELIXParameters.procedureParam;
+                  commonData.WebClientIP = this._clsWinRENBELIXParameters.WebClientIP;
+                  commonData.WinClientIP = this._clsWinRENBELIXParameters.WinClientIP;
+                  commonData.MACAddress = this._clsWinRENBELIXParameters.MACAddress;
+                  commonData.VPNIP = this._clsWinRENBELIXParameters.VPNIP;
+                  commonData.FileID = this._clsWinRENBELIXParameters.FileID;
+                  commonData.IsRENBELIXFileExists = this._clsWinRENBELIXParameters.IsRENBELIXFileExists;
+                  commonData.fileName = this._clsWinRENBELIXParameters.FileName;
+                  commonData.FolderName = this._clsWinRENBELIXParameters.FolderName;
+                  commonData.UserId = this._clsWinRENBELIXParameters.UserId;
+                  commonData.UserName = this._clsWinRENBELIXParameters.UserName;
+                  commonData.ModuleName = this._clsWinRENBELIXParameters.ModuleName;
+                  commonData.StatusID = this._clsWinRENBELIXParameters.StatusID;
+                  commonData.FileBytes = fileBytes;
+                  commonData.MachineName = Environment.MachineName;
+                  commonData.WindowLoggedInUserName = Environment.UserName;
+
+                  try
+                  {
+                    string s = new JavaScriptSerializer().Serialize((object) commonData);
+                    HttpContent content = (HttpContent) new StringContent(s, Encoding.UTF8, "application/json");
+                    HttpResponseMessage result = httpClient.PostAsync(this._appParameters.OutputFilePath, content).Result;
+                    if (result.IsSuccessStatusCode)
+                    {
+                      SignatureApiResponse response = new JavaScriptSerializer().Deserialize<SignatureApiResponse>(result.Content.ReadAsStringAsync().Result);
+                      if (commonData.ModuleName != null && commonData.ModuleName == "Monthly Account Consolidation")
+                      {
+                        if (!string.IsNullOrEmpty(response.ResponseStatus) && response.ResponseStatus.Split(new char[1] { '~' })[0] == "1")
+                          this.ShowMessage(this.lblProcessing3, response.ResponseStatus.Split(new char[1] { '~' })[1].ToString());
+                        else
+                          this.ShowMessage(this.lblProcessing3, response.ResponseStatus);
+                      }
+                      else
+                      {
+
+                        this.ShowMessage(this.lblProcessing3, response.ResponseStatus);
+                      }
+                    }
+                    else
+                    {
+                      int num = (int)MessageBox.Show("Server not responding. Please try after some time : " + result.StatusCode.ToString(), "Warning", MessageBoxButtons.OK);
+                      this.Close();
+                    }
+                    this._appParameters = (AppParameters)null;
+                  }
+                  catch (Exception ex)
+                  {
+                    this._appParameters = (AppParameters)null;
+                    int num = (int) MessageBox.Show("Server not responding. Please try after some time : " + ex.Message, "Warning", MessageBoxButtons.OK);
+                    this.Close();
+                  }
+                }
+                else
+                  this.ShowMessage(this.lblProcessing3, pin_Message);
+              }
+            }
+            else
+            {
+              this.ShowMessage(this.lblProcessing3, "No Certificate Found. Please Connect Correct Digital Signature USB.");
+            }
+          }
+        }
+        else
+        {
+          if (!string.IsNullOrEmpty(insertedRENBELIXSerialNumber))
+          {
+            errorDetails = "Inserted digital token device serial number :(" + insertedRENBELIXSerialNumber + ") and enrolled serial number(" + this._clsWinRENBELIXParameters.RenbelixSerialNumber + ") Is Mismatch,Please connect correct Digital Signature USB Device..!";
+            int num = (int)MessageBox.Show(errorDetails, "Warning");
+            this.btnAction.Enabled = false;
+          }
+          else
+          {
+            errorDetails = "Error occurred during initialization of token device. Please contact to administrator..! " + certDetails;
+            int num = (int)MessageBox.Show(errorDetails, "Warning");
+            this.btnAction.Enabled = false;
+          }
+        }            
+      }
+      catch (Exception ex)
+      {
+        this._appParameters = (AppParameters) null;
+        if (ex.Message == "m_safeCertContext is an invalid handle.")
+        {
+          string str = "Invalid RENBELIX Inserted. Serial Number(" + this._clsWinRENBELIXParameters.RenbelixSerialNumber + ") mismatch.";
+          int num = (int) MessageBox.Show(str, "Warning", MessageBoxButtons.OK);
+          this.Close();
+        }
+        else
+        {
+          int num = (int) MessageBox.Show("Error occured. Please Try Again....", "Warning", MessageBoxButtons.OK);
+          this.Close();
+        }
+      }
+    }
+
+    
+    private int SaveFileDetails() => 1;
+
+    private (string LocalIPAddres, string VpnIP, string MacAddress ) GetLocalIPAddress()
+    {
+      string LocalIpAddress = string.Empty;
+      string VpnIpAddress = string.Empty;
+      string MacAddresses = string.Empty;
+      foreach (IPAddress address in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
+      {
+        if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+        {
+          if (string.IsNullOrEmpty(LocalIpAddress))
+            LocalIpAddress = address.ToString();
+          else
+            LocalIpAddress = LocalIpAddress + "," + address.ToString();
+        }
+      }
+      try
+      {
+        string mac = "";
+
+        foreach (var n in NetworkInterface.GetAllNetworkInterfaces())
+        {
+          if (n.OperationalStatus == OperationalStatus.Up && (!n.Description.Contains("Virtual") && !n.Description.Contains("Pseudo")))
+          {
+            if (n.GetPhysicalAddress().ToString() != "")
+            {
+              mac = n.GetPhysicalAddress().ToString();
+            }
+          }
+        }
+
+        var MacIds = (from i in Enumerable.Range(0, mac.Length / 2) select mac.Substring(i * 2, 2)).ToList();
+        MacAddresses = string.Join("-", MacIds);
+
+        bool flag = NetworkInterface.GetIsNetworkAvailable() && NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>) (ni => ni.Description.Contains("Cisco"))) != null && NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>) (ni => ni.Description.Contains("Cisco"))).OperationalStatus == OperationalStatus.Up;
+        
+        if (flag)
+        {
+          foreach (IPAddress ip in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
+          {
+            if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+            {
+              string[] LocalIps = LocalIpAddress.Split(',');
+              string vndIp = ((IEnumerable<string>) LocalIps).Where<string>((Func<string, bool>) (vnd => vnd.Contains(ip.ToString()))).First<string>().ToString();
+              if (!string.IsNullOrEmpty(vndIp))
+              {
+                LocalIpAddress = LocalIpAddress.Replace(vndIp, "");
+                if (LocalIpAddress.StartsWith(","))
+                  LocalIpAddress = LocalIpAddress.Substring(1);
+                VpnIpAddress = ip.ToString();
+                break;
+              }
+            }
+          }
+        }
+      }
+      catch (Exception ex)
+      {
+      }
+      
+      return (LocalIpAddress, VpnIpAddress, MacAddresses);
+    }
+
+    private void DigitalSignMaster_Load(object sender, EventArgs e)
+    {
+      
+    }
+
+    private void btnEbillSign_Click(object sender, EventArgs e)
+    {
+      try
+      {
+
+        HttpClient httpClient = new HttpClient();
+        string renbelixSerialNumber = string.Empty;
+        string errorDetails = string.Empty;
+        X509Certificate2 certificate = new X509Certificate2();
+        if (ebillSign != null)
+        {
+          this.lblProcessing3.Text = "Please wait.......";
+          this.lblProcessing3.Visible = true;
+
+          if (!this.ValidateUtility())
+            return;
+
+          string insertedRENBELIXSerialNumber;
+          renbelixSerialNumber = GetCertificateDetailsRunTime(ebillSign.DisplayProperties[0].RENBELIXSerialNumber, out insertedRENBELIXSerialNumber);
+          if (renbelixSerialNumber != string.Empty && renbelixSerialNumber != "" && !renbelixSerialNumber.Contains("Error"))
+          {
+            if (!string.IsNullOrEmpty(renbelixSerialNumber) && ebillSign.DisplayProperties[0].RENBELIXSerialNumber == renbelixSerialNumber)
+            {
+              (bool certificate_Status, string certificate_Message, X509Certificate2 certTempData) = this.LoadCertificate(ebillSign.DisplayProperties[0].RENBELIXSerialNumber);
+              certificate = certTempData;
+
+
+              if (certificate_Status)
+              {
+                (bool pin_Status, string pin_Message) = this.VerifyPin(certificate);
+                if (pin_Status)
+                {
+                  btnEbillSign.Enabled = false;
+
+                  EbillData ebillData = new EbillData();
+                  ebillData.fileName = ebillSign.DisplayProperties[0].FileName;
+                  ebillData.financialYear = Convert.ToInt32(ebillSign.EbillUserDetails[0].FinancialYearDesc.Split(new char[] { '-' })[1].ToString());
+                  ebillData.folderName = ebillSign.DisplayProperties[0].FolderName;
+                  ebillData.sessionID = ebillSign.EbillUserDetails[0].SessionID;
+                  ebillData.userName = ebillSign.EbillUserDetails[0].UserName;
+                  ebillData.modifiedBy = ebillSign.EbillUserDetails[0].UserName;
+                  ebillData.mACAddress = this._appParameters.MACAddress;
+                  ebillData.clientIP = this._appParameters.ClientIP;
+                  ebillData.vPNIP = this._appParameters.VPNIP;
+                  ebillData.SanctionNo = ebillSign.DisplayProperties[0].SanctionNumber;
+                  ebillData.SanctionAmt = ebillSign.DisplayProperties[0].SanctionAmnt;
+                  ebillData.RenbelixSerialNumber = ebillSign.DisplayProperties[0].RENBELIXSerialNumber;
+                  ebillData.ClaimReferenceId = ebillSign.DisplayProperties[0].ClaimReferenceNumber;
+                  ebillData.InternalApiBaseAdd = ebillSign.EbillUserDetails[0].InternalApiBaseAdd;
+                  ebillData.StrHashData = CustomClass.Decrypt(ebillSign.EbillUserDetails[0].StrHashData);
+                  ebillData.BucketName = ebillSign.DisplayProperties[0].BucketName;
+                  ebillData.IsObjectStorage = ebillSign.DisplayProperties[0].IsObjectStorage;
+                  ebillData.WindowUserID = WindowsIdentity.GetCurrent().Name;
+                  ebillData.UtilityVersion = ebillSign.EbillUserDetails[0].VersionNumber;
+                  ebillData.SanctionId = Convert.ToInt32(ebillSign.DisplayProperties[0].SanctionId);
+                  ebillData.StatusId = Convert.ToInt32(ebillSign.DisplayProperties[0].Status);
+                  try
+                  {
+                    JavaScriptSerializer jsonSerializer = new JavaScriptSerializer();
+                    jsonSerializer.MaxJsonLength = 999999999;
+
+                    string internalAPIPDF = ebillSign.EbillUserDetails[0].InternalAPIPDF;
+                    string ebillJsonRequest = jsonSerializer.Serialize((object)ebillData);
+                    HttpContent content = (HttpContent)new StringContent(ebillJsonRequest, Encoding.UTF8, "application/json");
+
+                    HttpResponseMessage result = httpClient.PostAsync(internalAPIPDF, content).Result;
+                    if (result.IsSuccessStatusCode)
+                    {
+                      string responseStr = result.Content.ReadAsStringAsync().Result;
+                      EbillGetPDFbyteData ebillGetPDFbyteData = JsonConvert.DeserializeObject<EbillGetPDFbyteData>(responseStr);
+                      JavaScriptSerializer serializer = new JavaScriptSerializer();
+                      jsonSerializer.MaxJsonLength = 999999999;
+
+                      byte[] pdfBytes = Convert.FromBase64String(ebillGetPDFbyteData.base64PDFbyte);
+                      if (pdfBytes.Length != 0)
+                      {
+                        byte[] PDFSignedData = CustomClass.GetPDFSignedData(certificate, pdfBytes, "1", ebillGetPDFbyteData.PageNo);
+                        if (PDFSignedData.Length != 0)
+                        {
+                          ebillData.strBase64Data = Convert.ToBase64String(PDFSignedData);
+                        }
+                        ebillData.ProcedureName = ebillSign.EbillUserDetails[0].ProcedureName;
+                        ebillData.procedureParam = ebillSign.procedureParam;
+                        string str2 = new JavaScriptSerializer().Serialize((object)ebillData);
+                        HttpContent content2 = (HttpContent)new StringContent(str2, Encoding.UTF8, "application/json");
+                        HttpResponseMessage result2 = httpClient.PostAsync(ebillSign.EbillUserDetails[0].InternalApiBaseAdd, content2).Result;
+                        if (result2.IsSuccessStatusCode)
+                        {
+                          SignatureApiResponse response2 = new JavaScriptSerializer().Deserialize<SignatureApiResponse>(result2.Content.ReadAsStringAsync().Result);
+                          this.lblProcessing3.Visible = true;
+
+                          this.lblProcessing3.Text = response2.ResponseStatus;
+
+                          MessageBox.Show(response2.ResponseStatus, "Caption", MessageBoxButtons.OK);
+                          this.Close();
+                        }
+                        else
+                        {
+
+                          MessageBox.Show("RENBELIX has not been applied.Please try again after sometime.", "Caption", MessageBoxButtons.OK);
+                          this.Close();
+                        }
+                      }
+                      else
+                        MessageBox.Show("File not found for digital Sign", "Caption", MessageBoxButtons.OK);
+                    }
+                    this._appParameters = (AppParameters)null;
+                  }
+                  catch (Exception ex)
+                  {
+                    this._appParameters = (AppParameters)null;
+                    MessageBox.Show("Server not responding. Please try after some time." + ex.Message.ToString(), "Caption", MessageBoxButtons.OK);
+                  }
+                }
+                else
+                {
+                  if (pin_Message.Contains("m_safeCertContext is an invalid handle."))
+                    this.ShowMessage(this.lblProcessing3, "Invalid RENBELIX Found. Serial Number (" + this._appParameters.CertSerialNumber + ") mismatch.");
+                  else
+                    this.ShowMessage(this.lblProcessing3, pin_Message);
+                }
+              }
+              else
+              {
+                this.ShowMessage(this.lblProcessing3, "No Certificate Found. Please Connect Correct Digital Signature USB.");
+              }
+            }
+          }
+          else
+          {
+            if (!string.IsNullOrEmpty(insertedRENBELIXSerialNumber))
+            {
+              errorDetails = "Inserted digital token device serial number :(" + insertedRENBELIXSerialNumber + ") and enrolled serial number(" + ebillSign.DisplayProperties[0].RENBELIXSerialNumber + ") Is Mismatch,Please connect correct Digital Signature USB Device..!";
+              int num = (int)MessageBox.Show(errorDetails, "Warning");
+              this.btnEbillSign.Enabled = false;
+            }
+            else
+            {
+              errorDetails = "Error occurred during initialization of token device. Please contact to administrator..! " + renbelixSerialNumber;
+              int num = (int)MessageBox.Show(errorDetails, "Warning");
+              this.btnEbillSign.Enabled = false;
+            }
+          }
+        }
+      }
+      catch (Exception ex)
+      {
+        MessageBox.Show("Error :" + ex.Message.ToString());
+      }
+      
+    }
+    public static string Base64Encode(string plainText)
+    {
+      var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
+      return Convert.ToBase64String(plainTextBytes);
+    }
+    private void SetIssuerDetails(X509Certificate2 certtificateData)
+    {
+      try
+      {
+        this.txtRENBELIXDetails.Text = string.Empty;
+        string base64String = Convert.ToBase64String(certtificateData.GetPublicKey());
+        string publicKeyString = certtificateData.GetPublicKeyString();
+        RSACryptoServiceProvider publicKey = (RSACryptoServiceProvider) certtificateData.PublicKey.Key;
+        RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider();
+        RSACryptoServiceProvider key = (RSACryptoServiceProvider)certtificateData.PublicKey.Key;
+        byte[] rawData = certtificateData.RawData;
+        this.txtRENBELIXDetails.Text = "Name : " + certtificateData.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true) + Environment.NewLine + Environment.NewLine;
+        
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Subject : " + certtificateData.Subject + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Issuer : " + certtificateData.Issuer + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "SerialNumber : " + certtificateData.SerialNumber + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "From Date : " + certtificateData.NotBefore.ToString("yyyy-MM-dd hh:mm:ss tt") + "             To Date : " + certtificateData.NotAfter.ToString("yyyy-MM-dd hh:mm:ss tt") + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Thumbprint : " + certtificateData.Thumbprint + Environment.NewLine + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Version : " + certtificateData.Version.ToString() + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Public Key (XML) : " + certtificateData.PublicKey.Key.ToXmlString(false) + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Public Key : " + certtificateData.GetPublicKeyString() + Environment.NewLine + Environment.NewLine;
+        X509Chain x509Chain = new X509Chain();
+        x509Chain.ChainPolicy = new X509ChainPolicy();
+        x509Chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+        x509Chain.ChainPolicy.ExtraStore.Add(certtificateData);
+        X509Certificate2 certificate2 = certtificateData;
+        x509Chain.Build(certificate2);
+        if (x509Chain.ChainElements.Count > 0)
+        {
+          X509ChainElementCollection chainElements = x509Chain.ChainElements;
+          int count = chainElements.Count;
+          this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate Count : " + Convert.ToString(count) + Environment.NewLine + Environment.NewLine;
+          X509Certificate2 certificate = new X509Certificate2();
+          X509Certificate2 certificate3 = chainElements[count - 1].Certificate;
+          string[] split1 = certificate3.Subject.ToString().Trim().Split(new char[1]{'='});
+          if (split1.Length > 2)
+          {
+            string[] strArray2 = split1[1].Split(new char[1]{','});
+            if (((IEnumerable<string>)strArray2).Count<string>() > 1)
+            {
+              this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate : " + strArray2[0].ToString() + Environment.NewLine + Environment.NewLine;
+            }
+          }
+          for (int index = 0; index < count; ++index)
+          {
+            X509Certificate2 certificate4 = chainElements[index].Certificate;
+            this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate Info : " + certificate4.ToString() + Environment.NewLine + Environment.NewLine;
+          }
+        }
+        this.txtRENBELIXDetails.ReadOnly = true;
+      }
+      catch (Exception ex)
+      {
+      }
+    }
+
+    private void tabDigitalFileInfo_SelectedIndexChanged(object sender, EventArgs e)
+    {
+      try
+      {
+        if (this.tabDigitalFileInfo.SelectedTab != this.tabPage1 || !(this.txtRENBELIXDetails.Text == string.Empty))
+          return;
+        this.tabDigitalFileInfo.SelectedTab = this.tabPage3;
+        int num = (int)MessageBox.Show("Invalid/Missing RENBELIX Token.");
+      }
+      catch
+      {
+      }
+    }
+    private X509Certificate2 GetCertificateX509()
+    {
+      X509Certificate2 x509Certificate2 = new X509Certificate2();
+      X509Store x509Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+      x509Store.Open(OpenFlags.OpenExistingOnly);
+      X509Certificate2Collection certificates = x509Store.Certificates;
+      for (int index = 0; index < certificates.Count; ++index)
+      {
+        try
+        {
+          if (((RSACryptoServiceProvider) certificates[index].PrivateKey).CspKeyContainerInfo.Removable)
+          {
+            if (this.UsageHasKeyEncipherment(certificates[index], X509KeyUsageFlags.DigitalSignature))
+              x509Certificate2 = certificates[index];
+          }
+        }
+        catch (Exception ex)
+        {
+        }
+      }
+      return x509Certificate2;
+    }
+
+     
+  }
+}

@@ -1,0 +1,7 @@
+namespace RENBELIX.Application.Model
+{
+    public class ClsCommonRENBELIX
+    {
+        public string CommonRENBELIXDetails { get; set; }
+    }
+}

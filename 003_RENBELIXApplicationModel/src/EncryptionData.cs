@@ -1,0 +1,7 @@
+namespace RENBELIX.Application.Model
+{
+    public class EncryptionData
+    {
+        public byte[] Hash { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RENBELIX.Application.Model
+{
+    public class RootValidDateData
+    {
+        public bool IsActive { get; set; }
+        public DateTime ValidateDate { get; set; }
+        public string RootData { get; set; }
+    }
+}
