@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using System.Xml;
 using RENBELIX.Application.Encryption;
 using RENBELIX.Application.Model;
+using RENBELIXUtility = RENBELIX.Application.Model.RENBELIXUtility;
 using Newtonsoft.Json;
 using WebBrowser = System.Windows.Forms.WebBrowser;
 using Label = System.Windows.Forms.Label;
@@ -587,7 +588,7 @@ namespace RENBELIX.UI.WinFormsApp
                     var xDoc = doc.ToXDocument();
                     string tmpxmldata = doc.LastChild.Name;
                     tmpxmldata = "</" + tmpxmldata + ">";
-                    string strData = StringData(xDoc);
+                    string strData = SHAEncrypt.StringData(xDoc);
                     string xmlFirstString = "utf-16";
                     string xmlReplaceString = "utf-8";
                     strData = strData.Replace(xmlFirstString, xmlReplaceString);

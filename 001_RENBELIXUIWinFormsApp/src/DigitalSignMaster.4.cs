@@ -1,13 +1,10 @@
-using Application.Encryption;
 using RENBELIX.Application.Model;
-using RENBELIX.DB.Runtime;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Web.Script.Serialization;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using Encryption = Application.Encryption.Encryption;
 using System.Windows.Forms;
 using TextBox = System.Windows.Forms.TextBox;
 using System.Security.Cryptography;

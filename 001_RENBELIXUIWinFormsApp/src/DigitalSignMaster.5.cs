@@ -1,12 +1,10 @@
 using RENBELIX.Application.Model;
-using RENBELIX.UI.WinFormsApp.PresenterAbstraction;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Timers;
 using System.Windows.Forms;
-using RENBELIX.DataAccessObjects;
 using System.Drawing.Printing;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
@@ -18,7 +16,6 @@ using System.Xml.Linq;
 using System.Net.Http;
 using System.Net;
 using System.Web.Script.Serialization;
-using RENBELIX.LoggerService;
 
 
 namespace RENBELIX.UI.WinFormsApp
@@ -441,7 +438,7 @@ namespace RENBELIX.UI.WinFormsApp
                                         outElement = signedXml.GetXml();
                                         objRenbelix.XmlSignature = outElement.OuterXml.ToString();
 
-                                        byte[] data3 = Encoding.ASCII.GetBytes(StringData(xd));
+                                        byte[] data3 = Encoding.ASCII.GetBytes(RENBELIX.Application.Encryption.SHAEncrypt.StringData(xd));
                                         try
                                         {
                                             using (SHA512 shA = SHA512.Create())

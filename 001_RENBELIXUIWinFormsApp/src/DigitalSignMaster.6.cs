@@ -258,7 +258,7 @@ namespace RENBELIX.UI.WinFormsApp
     
     private int SaveFileDetails() => 1;
 
-    private (string LocalIPAddres, string VpnIP, string MacAddress ) GetLocalIPAddress()
+    private (string IPAddress, string VPNIP, string MC) GetLocalIPAddress()
     {
       string LocalIpAddress = string.Empty;
       string VpnIpAddress = string.Empty;

@@ -71,31 +71,31 @@ namespace RENBELIX.UI.WinFormsApp
                         _appParameters.VPNIP = clientIp.VPNIP;
                         if (Data.ModuleName.Trim().ToLower() == "enroll digital signature")
                         {
-                            Cons_SetUserDetails(_appParameters);
+                            SetUserDetails(_appParameters);
                             ConstructorRENBELIXEnrollment(_appParameters.renbelixEnrollData);
                             renbeLixEnroll = _appParameters.renbelixEnrollData;
                         }
                         if (Data.ModuleName.Trim().ToLower() == "dscdigitalsignaturesignatory")
                         {
-                            Cons_SetUserDetails(_appParameters);
+                            SetUserDetails(_appParameters);
                             renbeLixBatchSign = _appParameters.renbelixBatchData;
                             ConstructorDigitalSign(_appParameters);
                         }
                         if (Data.ModuleName.Trim().ToLower() == "ebill pdf sign")
                         {
-                            Cons_SetUserDetails(_appParameters);
+                            SetUserDetails(_appParameters);
                             ebillSign = _appParameters.ebillSign;
                             ConstructorEbillSign(ebillSign);
                         }
                         if (Data.ModuleName.Trim().ToLower() == "multiple pdf sign")
                         {
-                            Cons_SetUserDetails(_appParameters);
+                            SetUserDetails(_appParameters);
                             ebillSign = _appParameters.ebillSign;
                             ConstructorMultipleEbillSign(ebillSign);
                         }
                         if (Data.ModuleName.Trim().ToLower() == "pension digital sign")
                         {
-                            Cons_SetUserDetails(_appParameters);
+                            SetUserDetails(_appParameters);
                             ppoSign = _appParameters.eppoSign;
                             ConstructorEPPOSign(ppoSign);
                         }
@@ -158,9 +158,9 @@ namespace RENBELIX.UI.WinFormsApp
                                 this._clsWinRENBELIXParameters = _clsWinRENBELIXParameters;
                                 X509Certificate2 userCertificate = new X509Certificate2();
                                 var LoadCertificateData = LoadCertificate(this._clsWinRENBELIXParameters.RenbelixSerialNumber);
-                                if (LoadCertificateData.isTokenPresent)
+                                if (LoadCertificateData.IsCertLoad)
                                 {
-                                    userCertificate = LoadCertificateData.cert;
+                                    userCertificate = LoadCertificateData.certificate;
                                     SetIssuerDetails(userCertificate);
                                 }
                                 else

@@ -24,6 +24,8 @@ using System.Diagnostics;
 
 namespace RENBELIX.UI.WinFormsApp
 {
+    using Application = System.Windows.Forms.Application;
+
     static class Program
     {
         private static Mutex mutex;

@@ -648,9 +648,9 @@ namespace RENBELIX.Application.Encryption
 
 						}
 
-						appearance.SignatureRenderingMode = iTextpdf.PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+						appearance.Render = iTextpdf.PdfSignatureAppearance.SignatureRender.Description;
 
-						iTextsigpdf.MakeSignature.SignDetached(appearance, pks, chain, null, null, null, 0, iTextsigpdf.CryptoStandard.CMS);
+						iTextsigpdf.MakeSignature.SignDetached(appearance, pks, chain, null, null, null, 0, iTextsigpdf.CryptoStandard.Cms);
 
 						//close the stamper
 						stamp.Close();

@@ -21,5 +21,6 @@ namespace RENBELIX.Application.Model
         public string MsgboxConnectMivivoTeam { get; set; }
         public string MsgboxCrtNotFound { get; set; }
         public string MsgboxEnrolmntCancelbyUser { get; set; }
+        public string RENBELIXType { get; set; }
     }
 }

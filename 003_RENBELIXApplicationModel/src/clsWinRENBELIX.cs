@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using static RENBELIX.Application.Model.RENBELIXUtility;
+using RENBELIX.Application.Model.RENBELIXUtility;
 
 namespace RENBELIX.Application.Model
 {

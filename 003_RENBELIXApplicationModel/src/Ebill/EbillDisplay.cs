@@ -4,7 +4,6 @@
  * second group of pairs covers bill generation, adding net amount, bill number and claim details.
  * Every string starts null and IsObjectStorage starts false.
  */
-using RENBELIX.Application.Data;
 using System.Collections.Generic;
 
 namespace RENBELIX.Application.Model.Ebill

@@ -2,7 +2,6 @@
  * Wraps the server's payment bill signing setup and adds three lists for bill generation: advice
  * hashes, advice documents, and documents that carry their own hash.
  */
-using RENBELIX.Application.Data;
 using System.Collections.Generic;
 
 namespace RENBELIX.Application.Model.Ebill

@@ -6,7 +6,6 @@
  * parameter list have defaults; all other references start null and numbers start at 0.
  */
 using System.Collections.Generic;
-using RENBELIX.Application.Data;
 
 namespace RENBELIX.Application.Model.Pension
 {

@@ -4,7 +4,6 @@
  * controls go in lstCtrlInfo.
  */
 using System.Collections.Generic;
-using RENBELIX.Application.Data;
 
 namespace RENBELIX.Application.Model.Pension
 {

@@ -3,7 +3,6 @@
  * API and procedure parameters.
  */
 using System.Collections.Generic;
-using RENBELIX.Application.Data;
 
 namespace RENBELIX.Application.Model.Pension
 {
