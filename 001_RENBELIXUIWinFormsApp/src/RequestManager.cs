@@ -1,0 +1,6 @@
+namespace RENBELIX.UI.WinFormsApp
+{
+    public class RequestManager
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RENBELIX.Application.Encryption
+{
+	public class SignatureAppearance
+	{
+		public iTextSharp.text.Rectangle AppearanceRectangle { get; set; }
+	}
+}
