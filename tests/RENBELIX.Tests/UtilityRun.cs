@@ -1,0 +1,183 @@
+using HarmonyLib;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace RENBELIX.Tests
+{
+    /// <summary>
+    /// Runs the utility as a user starts it (Program.Main, with or without a launch URL) in an
+    /// AppDomain of its own, where it is the entry assembly, with the USB token stand-in in; the
+    /// returned Window acts and looks for the officer: clicks, texts, and the messages shown.
+    /// </summary>
+    public sealed class UtilityRun : IDisposable
+    {
+        public static readonly string Folder = Path.GetDirectoryName(typeof(UtilityRun).Assembly.Location);
+        public static readonly string Root = FindRoot(Folder);
+        public static readonly string Token1 = Path.Combine(Root, "stubs", ".out", "token.pfx");
+        public static readonly string Token2 = Path.Combine(Root, "stubs", ".out", "token2.pfx");
+
+        private readonly AppDomain domain;
+        public readonly Window Window;
+
+        public UtilityRun(string tokenImage, params string[] args)
+        {
+            string appExe = Path.Combine(Folder, "RENBELIX.UI.WinFormsApp.exe");
+            domain = AppDomain.CreateDomain("utility", null, new AppDomainSetup { ApplicationBase = Folder, ConfigurationFile = appExe + ".config" });
+            Window = (Window)domain.CreateInstanceFromAndUnwrap(typeof(Window).Assembly.Location, typeof(Window).FullName);
+            Window.Start(appExe, args, tokenImage);
+        }
+
+        public void Dispose()
+        {
+            Window.Close();
+            AppDomain.Unload(domain);
+        }
+
+        private static string FindRoot(string folder)
+        {
+            while (!File.Exists(Path.Combine(folder, "RENBELIX.slnx")))
+                folder = Path.GetDirectoryName(folder);
+            return folder;
+        }
+    }
+
+    /// <summary>Lives in the utility's AppDomain; every call from the test crosses to it.</summary>
+    public class Window : MarshalByRefObject
+    {
+        private static readonly List<string> messages = new List<string>();
+        private Thread main;
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        public void Start(string appExe, string[] args, string tokenImage)
+        {
+            UsbToken.Token.Insert(tokenImage, "1234");
+            Harmony harmony = new Harmony("renbelix.tests.window");
+            foreach (MethodInfo show in typeof(MessageBox).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.Name == "Show"))
+                harmony.Patch(show, prefix: new HarmonyMethod(typeof(Window).GetMethod(nameof(Answer), BindingFlags.NonPublic | BindingFlags.Static)));
+            // The end of Program.Main stands for the end of the process, which frees its named mutex.
+            Assembly app = Assembly.LoadFrom(appExe);
+            harmony.Patch(app.EntryPoint, finalizer: new HarmonyMethod(typeof(Window).GetMethod(nameof(EndOfProcess), BindingFlags.NonPublic | BindingFlags.Static)));
+            main = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(appExe, args));
+            main.SetApartmentState(ApartmentState.STA);
+            main.Start();
+        }
+
+        /// <summary>The officer reads each message and answers OK, or Yes where asked.</summary>
+        private static bool Answer(object[] __args, ref DialogResult __result)
+        {
+            string text = __args.OfType<string>().FirstOrDefault();
+            lock (messages)
+                messages.Add(text);
+            __result = __args.OfType<MessageBoxButtons>().Any(b => b == MessageBoxButtons.YesNo || b == MessageBoxButtons.YesNoCancel) ? DialogResult.Yes : DialogResult.OK;
+            return false;
+        }
+
+        private static void EndOfProcess()
+        {
+            Mutex mutex = (Mutex)AccessTools.Field(Assembly.GetEntryAssembly().EntryPoint.DeclaringType, "mutex").GetValue(null);
+            mutex.ReleaseMutex();
+            mutex.Dispose();
+        }
+
+        public string[] Messages
+        {
+            get { lock (messages) return messages.ToArray(); }
+        }
+
+        /// <summary>Waits for a message that contains the text and returns it, or null.</summary>
+        public string WaitForMessage(string part, int seconds = 60)
+        {
+            return Wait(() => Messages.FirstOrDefault(m => m != null && m.Contains(part)), seconds);
+        }
+
+        public bool IsOpen
+        {
+            get { return Form != null; }
+        }
+
+        public bool WaitForWindow(int seconds = 60)
+        {
+            return Wait(() => Form != null && Form.IsHandleCreated ? "open" : null, seconds) != null;
+        }
+
+        public bool HasEnded(int seconds = 60)
+        {
+            return main.Join(seconds * 1000);
+        }
+
+        public void Click(string name)
+        {
+            OnWindow(() => ((Button)Find(name)).PerformClick());
+        }
+
+        public string Text(string name)
+        {
+            return OnWindow(() => Find(name)?.Text);
+        }
+
+        public bool Visible(string name)
+        {
+            return OnWindow(() => Find(name).Visible);
+        }
+
+        public void SelectTab(string name)
+        {
+            OnWindow(() => ((TabControl)Find("tabDigitalFileInfo")).SelectedTab = (TabPage)Find(name));
+        }
+
+        public void Choose(string comboName, int index)
+        {
+            OnWindow(() => ((ComboBox)Find(comboName)).SelectedIndex = index);
+        }
+
+        public string[] Items(string comboName)
+        {
+            return OnWindow(() => ((ComboBox)Find(comboName)).Items.Cast<object>().Select(i => i.ToString()).ToArray());
+        }
+
+        public void Close()
+        {
+            if (main.IsAlive && Form != null)
+                OnWindow(() => { Form.Close(); return true; });
+            main.Join(30000);
+        }
+
+        private static Form Form
+        {
+            get { return System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "DigitalSignMaster"); }
+        }
+
+        private static Control Find(string name)
+        {
+            return Form.Controls.Find(name, true).FirstOrDefault();
+        }
+
+        private static void OnWindow(Action action)
+        {
+            OnWindow(() => { action(); return true; });
+        }
+
+        private static T OnWindow<T>(Func<T> func)
+        {
+            return (T)Form.Invoke(func);
+        }
+
+        private static T Wait<T>(Func<T> probe, int seconds) where T : class
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            T found;
+            while ((found = probe()) == null && DateTime.Now < end)
+                Thread.Sleep(100);
+            return found;
+        }
+    }
+}
