@@ -66,6 +66,17 @@ namespace RENBELIX.UI.WinFormsApp
             SetHeaderLabel(this.lblBatchDate, "lblBatchDate", string.Empty, 800, 62);
             SetHeaderLabel(this.lblSignatoryLevel, "lblSignatoryLevel", string.Empty, 800, 37);
             // 
+            // tabDigitalFileInfo
+            // 
+            this.tabDigitalFileInfo.Font = new Font("Calibri", 12F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+            this.tabDigitalFileInfo.Location = new Point(10, 94);
+            this.tabDigitalFileInfo.Name = "tabDigitalFileInfo";
+            this.tabDigitalFileInfo.Padding = new Point(10, 10);
+            this.tabDigitalFileInfo.SelectedIndex = 0;
+            this.tabDigitalFileInfo.Size = new Size(960, 475);
+            this.tabDigitalFileInfo.TabIndex = 0;
+            this.tabDigitalFileInfo.SelectedIndexChanged += new EventHandler(this.tabDigitalFileInfo_SelectedIndexChanged);
+            // 
             // txtRENBELIXDetails
             // 
             this.txtRENBELIXDetails.Dock = DockStyle.Fill;
@@ -111,19 +122,8 @@ namespace RENBELIX.UI.WinFormsApp
             this.tabPage3.Padding = new Padding(2);
             this.tabPage3.Size = new Size(952, 429);
             this.tabPage3.Text = "RENBELIX";
-            // 
-            // tabDigitalFileInfo
-            // 
             this.tabDigitalFileInfo.Controls.Add(this.tabPage3);
             this.tabDigitalFileInfo.Controls.Add(this.tabPage1);
-            this.tabDigitalFileInfo.Font = new Font("Calibri", 12F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
-            this.tabDigitalFileInfo.Location = new Point(10, 94);
-            this.tabDigitalFileInfo.Name = "tabDigitalFileInfo";
-            this.tabDigitalFileInfo.Padding = new Point(10, 10);
-            this.tabDigitalFileInfo.SelectedIndex = 0;
-            this.tabDigitalFileInfo.Size = new Size(960, 475);
-            this.tabDigitalFileInfo.TabIndex = 0;
-            this.tabDigitalFileInfo.SelectedIndexChanged += new EventHandler(this.tabDigitalFileInfo_SelectedIndexChanged);
             // 
             // textBox1
             // 

@@ -364,6 +364,7 @@ namespace RENBELIX.UI.WinFormsApp
                             _appParameters.Hash256 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash2));
                             _appParameters.Hash512 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash5));
                             _appParameters.PurposeType = "RENBELIX Batch";
+                            _appParameters.renbelixBatchData = renbeLixBatchSign;
                             Control.CheckForIllegalCrossThreadCalls = false;
                             this._appParameters = _appParameters;
                             SetUserDetails(this._appParameters);
