@@ -483,6 +483,7 @@ namespace RENBELIX.UI.WinFormsApp
                             this._appParameters.FinancialYear = _clsWinRENBELIXParameters.FinancialYear;
                             this._appParameters.UserFullName = _clsWinRENBELIXParameters.UserFullName;
                             this._appParameters.UserName = _clsWinRENBELIXParameters.UserName;
+                            this._appParameters.VersionNumber = _clsWinRENBELIXParameters.VersionNumber;
                             _clsWinRENBELIXParameters.Hash512 = Convert.FromBase64String(_clsWinRENBELIXParameters.Hash5);
                             if (Path.GetExtension(_clsWinRENBELIXParameters.FileName).Trim().ToLower() == ".pdf")
                             {
