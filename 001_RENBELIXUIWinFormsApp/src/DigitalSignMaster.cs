@@ -363,6 +363,8 @@ namespace RENBELIX.UI.WinFormsApp
                             _appParameters.OutputFilePath = renbeLixBatchSign.RenbelixBatchUserdetails[0].RenbelixApiBaseAdress;
                             _appParameters.Hash256 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash2));
                             _appParameters.Hash512 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash5));
+                            _appParameters.Numberbills = renbeLixBatchSign.RenbelixBatchUserdetails[0].Numberbills;
+                            _appParameters.NetTotalAmnt = renbeLixBatchSign.RenbelixBatchUserdetails[0].TotalNetAmnt;
                             _appParameters.PurposeType = "RENBELIX Batch";
                             _appParameters.renbelixBatchData = renbeLixBatchSign;
                             Control.CheckForIllegalCrossThreadCalls = false;
