@@ -423,7 +423,7 @@ namespace RENBELIX.Portal
                 UserId = S(u, "userId"), UserName = S(u, "userName"), UserFullName = S(u, "fullName"), UserTypeId = S(u, "userTypeId"), UserType = S(u, "userType"),
                 FinancialYear = S(u, "financialYear"), VersionNumber = Version(job), SessionID = sid, RenbelixApiBaseAdress = save, OutputFilePath = save,
                 SignedXmlPath = S(job, "destFolder"), InputFilePath_renbelix = S(job, "folder") + "/" + S(job, "file"),
-                CertSerialNumber_renbelix = Enc(enrolledSerial + ":" + enrolledOwner + ":" + sid), SampleXml_renbelix = Enc(""),
+                CertSerialNumber_renbelix = Enc(enrolledSerial + ":" + ((string)job["certOwner"] ?? enrolledOwner) + ":" + sid), SampleXml_renbelix = Enc(""),
                 BatchID_renbelix = Enc(S(job, "batchId")), FileID_renbelix = Enc(S(job, "fileId")), Status_renbelix = Enc("2/Pending for digital signature"),
                 ClientIP_renbelix = Enc("127.0.0.1"), UserType_renbelix = Enc(S(u, "userType") + ":" + S(job, "batchNo") + ":" + S(job, "signatoryLevel") + ":" + S(job, "batchDate")),
                 StrHashData = Enc(hash2), StrHash2 = Enc(hash2), StrHash5 = Enc(d.Hash5), Hash5 = d.Hash5, EnrollFileName = enrolledSerial + ".xml",
