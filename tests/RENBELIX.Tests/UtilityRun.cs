@@ -179,5 +179,16 @@ namespace RENBELIX.Tests
                 Thread.Sleep(100);
             return found;
         }
+
+        /// <summary>The texts of every control inside the named one (what the officer reads there).</summary>
+        public string[] Texts(string name)
+        {
+            return OnWindow(() => Inside(Find(name)).Select(c => c.Text).ToArray());
+        }
+
+        private static IEnumerable<Control> Inside(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Inside(c)));
+        }
     }
 }
