@@ -523,6 +523,7 @@ namespace RENBELIX.Portal
             JObject job = BySession(req.sessionID);
             Docs d = DocsOf(job);
             JToken b = job["bills"][0];
+            if ((bool?)job["pdfCallFails"] == true) return ("null", Tag(job) + "PDF call failed: answered null, no PDF given");
             if (req.fileName != S(b, "file") || req.folderName != S(b, "folder") || req.SanctionId != (int)b["sanctionId"])
                 throw new Refused(404, "no e-bill " + req.folderName + "/" + req.fileName + " of sanction " + req.SanctionId);
             var r = new EbillGetPDFbyteData { ResponseStatus = "OK", PageNo = d.Pages[0] };
