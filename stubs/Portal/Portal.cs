@@ -184,7 +184,7 @@ namespace RENBELIX.Portal
             string json, note;
             try
             {
-                (json, note) = Answer(endpoint, body);
+                (json, note) = Answer(endpoint, body, c.Request.Url.AbsolutePath);
             }
             catch (Exception e)
             {
@@ -201,7 +201,7 @@ namespace RENBELIX.Portal
             c.Response.Close();
         }
 
-        static (string, string) Answer(string endpoint, string body)
+        static (string, string) Answer(string endpoint, string body, string path)
         {
             switch (endpoint)
             {
@@ -217,7 +217,11 @@ namespace RENBELIX.Portal
                     return (JsonConvert.SerializeObject(new { PurposeList = "Items=" + list + ";" }), Tag(job) + job["purposes"].Count() + " purposes");
                 }
                 case "ValidRootName":
-                    return (JsonConvert.SerializeObject(new RootValidDateData { IsActive = true, ValidateDate = (DateTime)Data["rootList"]["validateDate"], RootData = S(Data["rootList"], "rootData") }), "root list");
+                {
+                    // a job with its own "api" (another portal application) answers its own root list
+                    JToken roots = JobNames().Select(Job).FirstOrDefault(j => j["api"] != null && path.StartsWith(new Uri((string)j["api"]).AbsolutePath))?["rootList"] ?? Data["rootList"];
+                    return (JsonConvert.SerializeObject(new RootValidDateData { IsActive = true, ValidateDate = (DateTime)roots["validateDate"], RootData = S(roots, "rootData") }), "root list " + S(roots, "rootData"));
+                }
                 case "DigitalSignatureEnroll": return Reply(CheckEnroll(body));
                 case "GetEbillDetails": { JObject job = ByRequest(body, "ebill"); return (Js.Serialize(EbillDetails(job)), Tag(job) + "e-bill details"); }
                 case "GetPDFbyte": return EbillFiles(Js.Deserialize<EbillData>(body));
@@ -461,13 +465,14 @@ namespace RENBELIX.Portal
         static RENBELIXEnroll EnrollDetails(JObject job)
         {
             JObject u = User(job);
-            var r = new RENBELIXEnroll { ResponseStatus = "OK", ErrorCodes = "", RenbelixEnrollmentRequestApi = Api + "RENBELIXEnroll/DigitalSignatureEnroll" };
+            string api = (string)job["api"] ?? Api;
+            var r = new RENBELIXEnroll { ResponseStatus = "OK", ErrorCodes = "", RenbelixEnrollmentRequestApi = api + "RENBELIXEnroll/DigitalSignatureEnroll" };
             r.UserDetails.Add(new EnrollUserDetails
             {
                 UserId = S(u, "userId"), UserName = S(u, "userName"), UserFullName = S(u, "fullName"), UserTypeId = S(u, "userTypeId"), UserType = S(u, "userType"),
                 FinancialYear = S(u, "financialYear"), VersionNumber = Version(job), SessionID = S(job, "sessionId"), ValidDateTime = DateTime.Today,
-                PurposeApiBaseAdress = Api + "RENBELIXEnroll/GetPurpose", EnrollmentApiBaseAdress = Api + "RENBELIXEnroll/DigitalSignatureEnroll",
-                InternalRootNameAPIAdr = Api + "RENBELIXEnroll/ValidRootName", SignedXmlPath = "Enrollments/" + S(u, "userName"),
+                PurposeApiBaseAdress = api + "RENBELIXEnroll/GetPurpose", EnrollmentApiBaseAdress = api + "RENBELIXEnroll/DigitalSignatureEnroll",
+                InternalRootNameAPIAdr = api + "RENBELIXEnroll/ValidRootName", SignedXmlPath = "Enrollments/" + S(u, "userName"),
             });
             r.DisplayProperties.Add(new EnrollDisplayDetails
             {
@@ -864,7 +869,7 @@ namespace RENBELIX.Portal
             if (certModulus != null && !certModulus.SequenceEqual(e.modulus.SkipWhile(x => x == 0)))
                 bad.Add("the signing key is not the key of certificate " + e.renbelixSerialNumber + " (the utility signed with another key container)");
             string issuerCn = (e.renbelixIssuerDistingusihedName ?? "").Split(',').Select(p => p.Trim()).Where(p => p.StartsWith("CN=")).Select(p => p.Substring(3)).FirstOrDefault();
-            if (!S(Data["rootList"], "rootData").Split(';').Contains(issuerCn)) bad.Add("issuer " + issuerCn + " is not in the root list");
+            if (!S(job["rootList"] ?? Data["rootList"], "rootData").Split(';').Contains(issuerCn)) bad.Add("issuer " + issuerCn + " is not in the root list");
             if (e.renbelixValidUpto < DateTime.Now) bad.Add("certificate expired " + e.renbelixValidUpto);
             List<DigitalSignatureEntities> purposes;
             try { purposes = XMLSerializer<List<DigitalSignatureEntities>>.ToObject(e.strPurposeXML); }
