@@ -179,5 +179,17 @@ namespace RENBELIX.Tests
                 Thread.Sleep(100);
             return found;
         }
+
+        /// <summary>The values of one column of a grid, row by row.</summary>
+        public string[] Cells(string gridName, int column)
+        {
+            return OnWindow(() => ((DataGridView)Find(gridName)).Rows.Cast<DataGridViewRow>().Select(r => r.Cells[column].Value?.ToString()).ToArray());
+        }
+
+        /// <summary>Clicks the content of a grid cell (for example its button).</summary>
+        public void ClickCell(string gridName, int column, int row)
+        {
+            OnWindow(() => AccessTools.Method(typeof(DataGridView), "OnCellContentClick").Invoke(Find(gridName), new object[] { new DataGridViewCellEventArgs(column, row) }));
+        }
     }
 }
