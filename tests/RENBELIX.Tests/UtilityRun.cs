@@ -146,8 +146,16 @@ namespace RENBELIX.Tests
 
         public void Close()
         {
-            if (main.IsAlive && Form != null)
-                OnWindow(() => { Form.Close(); return true; });
+            Form form = Form;
+            try
+            {
+                if (main.IsAlive && form != null)
+                    form.Invoke(new Action(form.Close));
+            }
+            catch (Exception e) when (e is InvalidOperationException || e is ObjectDisposedException)
+            {
+                // the window closed itself meanwhile
+            }
             main.Join(30000);
         }
 
@@ -168,7 +176,19 @@ namespace RENBELIX.Tests
 
         private static T OnWindow<T>(Func<T> func)
         {
-            return (T)Form.Invoke(func);
+            while (true)
+            {
+                Form form = Wait(() => Form != null && Form.IsHandleCreated ? Form : null, 30);
+                try
+                {
+                    return (T)form.Invoke(func);
+                }
+                catch (InvalidOperationException) when (!form.IsHandleCreated)
+                {
+                    // the window was making its handle anew: try again on the new one
+                    Thread.Sleep(100);
+                }
+            }
         }
 
         private static T Wait<T>(Func<T> probe, int seconds) where T : class
