@@ -141,7 +141,7 @@ namespace RENBELIX.UI.WinFormsApp
             lblProcessing2.AutoSize = true;
             lblProcessing2.Font = new Font("Calibri", 14.25F, FontStyle.Regular, GraphicsUnit.Point, 0);
             lblProcessing2.ForeColor = Color.Red;
-            lblProcessing2.Location = new Point(20, 332);
+            lblProcessing2.Location = new Point(20, 300);
             lblProcessing2.Text = display.LblProcessing2;
             lblProcessing2.Visible = false;
             grpDigitalSign.Controls.Add(lblProcessing2);
