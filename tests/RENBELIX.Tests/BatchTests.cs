@@ -15,7 +15,7 @@ namespace RENBELIX.Tests
         [InlineData("batch2", "PB-2024-25-0021", "3", "signed-PAY_PB-2024-25-0021.xml", "(2 signature(s)) signature verified")]
         public void BatchByLaunchUrlIsSignedAndVerifiedAtThePortalTests(string job, string batchNo, string bills, string signedFile, string found)
         {
-            string results = FreshStore(job);
+            string results = UtilityRun.PortalResults(job);
             using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.LaunchUrl(job)))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -28,7 +28,7 @@ namespace RENBELIX.Tests
         [Fact]
         public void BatchSentToTheLocalListenerIsSignedAndVerifiedAtThePortalTests()
         {
-            string results = FreshStore("batch1");
+            string results = UtilityRun.PortalResults("batch1");
             using (UtilityRun run = new UtilityRun(UtilityRun.Token1))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -49,7 +49,7 @@ namespace RENBELIX.Tests
         [InlineData("batchnoowner", "token.pfx", "RENBELIX Owner Name Required.")]
         public void BatchErrorIsShownAndNothingIsPostedTests(string job, string token, string message)
         {
-            string results = FreshStore(job);
+            string results = UtilityRun.PortalResults(job);
             using (UtilityRun run = new UtilityRun(Path.Combine(UtilityRun.Root, "stubs", ".out", token), Portal.LaunchUrl(job)))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -57,14 +57,6 @@ namespace RENBELIX.Tests
                 Assert.Equal(message, run.Window.WaitForMessage(message));
                 Assert.False(File.Exists(results));
             }
-        }
-
-        private static string FreshStore(string job)
-        {
-            string store = Path.Combine(Portal.Store, job);
-            if (Directory.Exists(store))
-                Directory.Delete(store, true);
-            return Path.Combine(store, "results.txt");
         }
 
         private static void SignAndCheck(UtilityRun run, string results, string signedFile, string found)

@@ -6,19 +6,10 @@ namespace RENBELIX.Tests
 {
     public class CommonTests
     {
-        /// <summary>Empties the job's folder at the portal and returns where the portal writes what it found.</summary>
-        private static string Results(string job)
-        {
-            string store = Path.Combine(Portal.Portal.Store, job);
-            if (Directory.Exists(store))
-                Directory.Delete(store, true);
-            return Path.Combine(store, "results.txt");
-        }
-
         [Fact]
         public void MonthlyAccountSignedByLaunchUrlIsVerifiedAndThePortalsTextShown()
         {
-            string results = Results("monthly");
+            string results = UtilityRun.PortalResults("monthly");
             using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl("monthly")))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -33,7 +24,7 @@ namespace RENBELIX.Tests
         [Fact]
         public void MonthlyAccountSentToTheLocalListenerIsSignedAndVerified()
         {
-            string results = Results("monthly");
+            string results = UtilityRun.PortalResults("monthly");
             using (UtilityRun run = new UtilityRun(UtilityRun.Token1))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -48,7 +39,7 @@ namespace RENBELIX.Tests
         [Fact]
         public void PdfRequestIsSignedAndVerified()
         {
-            string results = Results("commonpdf");
+            string results = UtilityRun.PortalResults("commonpdf");
             using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl("commonpdf")))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -64,7 +55,7 @@ namespace RENBELIX.Tests
         [InlineData("monthly", true, "(5A1E0002) and enrolled serial number(5A1E0001) Is Mismatch")]
         public void SigningDoesNotStartForAnotherUtilityVersionOrAnotherToken(string job, bool secondToken, string message)
         {
-            string results = Results(job);
+            string results = UtilityRun.PortalResults(job);
             using (UtilityRun run = new UtilityRun(secondToken ? UtilityRun.Token2 : UtilityRun.Token1, Portal.Portal.LaunchUrl(job)))
             {
                 Assert.True(run.Window.WaitForWindow());

@@ -13,9 +13,7 @@ namespace RENBELIX.Tests
     {
         private static UtilityRun Launch(string job, string token)
         {
-            string store = Path.Combine(RENBELIX.Portal.Portal.Store, job);
-            if (Directory.Exists(store))
-                Directory.Delete(store, true);
+            UtilityRun.PortalResults(job);
             UtilityRun run = new UtilityRun(token, RENBELIX.Portal.Portal.LaunchUrl(job));
             Assert.True(run.Window.WaitForWindow());
             return run;

@@ -12,9 +12,7 @@ namespace RENBELIX.Tests
     {
         private static UtilityRun StartWithCertificateChosen(string job, bool throughListener = false)
         {
-            string store = Path.Combine(Portal.Portal.Store, job);
-            if (Directory.Exists(store))
-                Directory.Delete(store, true);
+            UtilityRun.PortalResults(job);
             UtilityRun run = throughListener ? new UtilityRun(UtilityRun.Token1) : new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl(job));
             Assert.True(run.Window.WaitForWindow());
             if (throughListener)

@@ -16,9 +16,7 @@ namespace RENBELIX.Tests
         [Fact]
         public void PensionOrderSignedByLaunchUrlIsVerifiedAtThePortal()
         {
-            string store = Path.Combine(Portal.Portal.Store, "pension2");
-            if (Directory.Exists(store))
-                Directory.Delete(store, true);
+            string results = UtilityRun.PortalResults("pension2");
             using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl("pension2")))
             {
                 Assert.True(run.Window.WaitForWindow());
@@ -26,7 +24,7 @@ namespace RENBELIX.Tests
                 run.Window.Click("btnePPoSign");
 
                 // the PDF signed on the page the portal named (3 of 4), the XML signed, all by the enrolled certificate
-                string result = File.ReadAllText(Path.Combine(store, "results.txt"));
+                string result = File.ReadAllText(results);
                 Assert.Contains(" Verified: PPO PPO-2024-000744 PDF signature Signature1 on page 3/4 verified (Officer One, serial 5A1E0001); PPO XML PPO-2024-000744.xml signature verified", result);
                 Assert.Contains(run.Window.Messages, m => m.StartsWith("Verified: PPO PPO-2024-000744"));
             }

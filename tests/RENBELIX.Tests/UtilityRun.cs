@@ -38,6 +38,15 @@ namespace RENBELIX.Tests
             AppDomain.Unload(domain);
         }
 
+        /// <summary>Empties the job's folder at the portal stand-in, so a test reads only what its own run left there, and returns where the portal writes what it found.</summary>
+        public static string PortalResults(string job)
+        {
+            string store = Path.Combine(RENBELIX.Portal.Portal.Store, job);
+            if (Directory.Exists(store))
+                Directory.Delete(store, true);
+            return Path.Combine(store, "results.txt");
+        }
+
         private static string FindRoot(string folder)
         {
             while (!File.Exists(Path.Combine(folder, "RENBELIX.slnx")))
