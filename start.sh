@@ -2,7 +2,8 @@
 # Builds and starts the utility under Mono with the stand-ins (see README.md):
 #   ./start.sh                      local listener on http://localhost:8080 and the window
 #   ./start.sh 'DSCSETUP:launch...' the job of that launch URL
-# USBTOKEN_IMAGE=none starts with no token, USBTOKEN_IMAGE=stubs/.out/token2.pfx with the second officer's.
+# USBTOKEN_IMAGE=none starts with no token, USBTOKEN_IMAGE=stubs/.out/token2.pfx with the second officer's,
+# USBTOKEN_IMAGE=stubs/.out/token2.pfx:stubs/.out/token.pfx with a token holding both.
 set -e
 cd "$(dirname "$0")"
 OUT=$PWD/stubs/.out
@@ -19,5 +20,5 @@ if [ -z "${DISPLAY:-}" ]; then
     echo "No display set: the window is on Xvfb $DISPLAY"
 fi
 export LD_LIBRARY_PATH=$OUT${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
-[ -n "${USBTOKEN_IMAGE:-}" ] && [ "$USBTOKEN_IMAGE" != none ] && export USBTOKEN_IMAGE=$(realpath "$USBTOKEN_IMAGE")
+[ -n "${USBTOKEN_IMAGE:-}" ] && [ "$USBTOKEN_IMAGE" != none ] && export USBTOKEN_IMAGE=$(realpath ${USBTOKEN_IMAGE//:/ } | paste -sd:)
 exec mono stubs/UsbToken/bin/Debug/net48/UsbToken.exe 001_RENBELIXUIWinFormsApp/bin/Debug/net48/RENBELIX.UI.WinFormsApp.exe "$@"

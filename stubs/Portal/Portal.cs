@@ -251,6 +251,7 @@ namespace RENBELIX.Portal
         {
             clsGetRequestData req = Js.Deserialize<clsGetRequestData>(body);
             JObject job = JobNames().Select(Job).FirstOrDefault(j => (int)j["requestId"] == req.RequestID && S(j, "sessionId") == req.SessionID && S(j, "kind") == kind);
+            if ((bool?)job?["withdrawn"] == true) throw new Refused(410, Tag(job) + kind + " request " + req.RequestID + " was withdrawn");
             return job ?? throw new Refused(404, "no " + kind + " request " + req.RequestID + " in session " + req.SessionID);
         }
 
@@ -278,13 +279,13 @@ namespace RENBELIX.Portal
                 case "batch":
                     d.Xml = BatchXml(job, false);
                     d.Hash5 = Hash5(d.Xml);
-                    d.Served = (bool?)job["alterAfterHash"] == true ? BatchXml(job, true) : d.Xml;
+                    d.Served = (bool?)job["alterAfterHash"] == true ? BatchXml(job, true) : (bool?)job["truncated"] == true ? d.Xml.Substring(0, d.Xml.Length / 2) : d.Xml;
                     Keep(job, "served-" + S(job, "file"), Utf8.GetBytes(d.Served));
                     break;
                 case "ebill":
                     foreach (JToken bill in job["bills"])
                     {
-                        d.Pdfs.Add(BillPdf(bill, out int page));
+                        d.Pdfs.Add(BillPdf(bill, ScanBytes(job), out int page));
                         d.Pages.Add(page);
                         Keep(job, "served-" + S(bill, "file"), d.Pdfs.Last());
                     }
@@ -302,7 +303,7 @@ namespace RENBELIX.Portal
                         var pages = new List<(string, IEnumerable<string>)> { (S(job, "group"), job["lines"].Select(t => (string)t)) };
                         if (job["annexure"] != null) pages.Add(("Annexure", job["annexure"].Select(t => (string)t)));
                         pages.Add(("Approval", new[] { "Approved for release as above.", "Signature of the approving authority (digital signature below)." }));
-                        d.Pdfs.Add(Pdf(S(job, "moduleName"), pages));
+                        d.Pdfs.Add(Pdf(S(job, "moduleName"), pages, ScanBytes(job)));
                         d.Hash5 = B64(Sha512(d.Pdfs[0]));
                         Keep(job, "served-" + S(job, "file"), d.Pdfs[0]);
                     }
@@ -358,7 +359,10 @@ namespace RENBELIX.Portal
             return doc.OuterXml;
         }
 
-        static byte[] Pdf(string title, IEnumerable<(string head, IEnumerable<string> lines)> pages)
+        // A job's "scanBytes" adds a last page with a scanned annexure of about that many bytes (random pixels, which do not compress).
+        static int ScanBytes(JObject job) => (int?)job["scanBytes"] ?? 0;
+
+        static byte[] Pdf(string title, IEnumerable<(string head, IEnumerable<string> lines)> pages, int scanBytes = 0)
         {
             using (var ms = new MemoryStream())
             {
@@ -373,13 +377,23 @@ namespace RENBELIX.Portal
                     doc.Add(new Paragraph("Page " + n + ": " + page.head, FontFactory.GetFont(FontFactory.HELVETICA_BOLD, 12)));
                     foreach (string line in page.lines) doc.Add(new Paragraph(line));
                 }
+                if (scanBytes > 0)
+                {
+                    var pixels = new byte[scanBytes / 3000 * 3000];
+                    new Random(scanBytes).NextBytes(pixels);
+                    Image scan = Image.GetInstance(1000, pixels.Length / 3000, 3, 8, pixels);
+                    scan.ScaleToFit(500, 700);
+                    doc.NewPage();
+                    doc.Add(new Paragraph("Scanned annexure"));
+                    doc.Add(scan);
+                }
                 doc.Close();
                 return ms.ToArray();
             }
         }
 
         // An e-bill: summary, details (when it has lines), the certificate page named for the signature, annexure.
-        static byte[] BillPdf(JToken bill, out int signPage)
+        static byte[] BillPdf(JToken bill, int scanBytes, out int signPage)
         {
             var pages = new List<(string, IEnumerable<string>)> { ("Bill summary", new[] {
                 "Bill number: " + S(bill, "billNo"), "Sanction number: " + S(bill, "sanctionNo") + " dated " + S(bill, "sanctionDate"),
@@ -388,7 +402,7 @@ namespace RENBELIX.Portal
             pages.Add(("Certificate", new[] { "Certified that the amount claimed in this bill has not been drawn before.", "Signature of the Drawing and Disbursing Officer (digital signature below)." }));
             signPage = pages.Count;
             if (bill["annexure"] != null) pages.Add(("Annexure", bill["annexure"].Select(t => (string)t)));
-            return Pdf("E-Bill " + S(bill, "billNo"), pages);
+            return Pdf("E-Bill " + S(bill, "billNo"), pages, scanBytes);
         }
 
         static byte[] PensionPdf(JObject job, out int signPage)
@@ -399,7 +413,7 @@ namespace RENBELIX.Portal
                 ("Authority", new[] { "Authorised for payment as above.", "Signature of the Pension Sanctioning Authority (digital signature below)." }) };
             signPage = pages.Count;
             if (job["nominees"] != null) pages.Add(("Nominees", job["nominees"].Select(t => (string)t)));
-            return Pdf("Pension Payment Order " + S(job, "ppoNo"), pages);
+            return Pdf("Pension Payment Order " + S(job, "ppoNo"), pages, ScanBytes(job));
         }
 
         static string PensionXml(JObject job)
@@ -427,7 +441,7 @@ namespace RENBELIX.Portal
                 UserId = S(u, "userId"), UserName = S(u, "userName"), UserFullName = S(u, "fullName"), UserTypeId = S(u, "userTypeId"), UserType = S(u, "userType"),
                 FinancialYear = S(u, "financialYear"), VersionNumber = Version(job), SessionID = sid, RenbelixApiBaseAdress = save, OutputFilePath = save,
                 SignedXmlPath = S(job, "destFolder"), InputFilePath_renbelix = S(job, "folder") + "/" + S(job, "file"),
-                CertSerialNumber_renbelix = Enc(enrolledSerial + ":" + ((string)job["certOwner"] ?? enrolledOwner) + ":" + sid), SampleXml_renbelix = Enc(""),
+                CertSerialNumber_renbelix = Enc(enrolledSerial + ":" + ((string)job["certOwner"] ?? enrolledOwner) + ":" + sid), SampleXml_renbelix = Enc(S(job, "sampleXml")),
                 BatchID_renbelix = Enc(S(job, "batchId")), FileID_renbelix = Enc(S(job, "fileId")), Status_renbelix = Enc("2/Pending for digital signature"),
                 ClientIP_renbelix = Enc("127.0.0.1"), UserType_renbelix = Enc(S(u, "userType") + ":" + S(job, "batchNo") + ":" + S(job, "signatoryLevel") + ":" + S(job, "batchDate")),
                 StrHashData = Enc(hash2), StrHash2 = Enc(hash2), StrHash5 = Enc(d.Hash5), Hash5 = d.Hash5, EnrollFileName = enrolledSerial + ".xml",
@@ -435,7 +449,7 @@ namespace RENBELIX.Portal
                 Numberbills = bills.Length.ToString(), TotalNetAmnt = bills.Sum(b => (decimal)b["amount"]).ToString("0.00"),
                 RenbelixSignedDistinationFolder = S(job, "destFolder"), RenbelixSignedDestinationFileName = S(job, "destFile"),
                 InternalApiBaseAdd = Api + "RENBELIXBatch/GetXMLbyte",
-                GetbytexmlApi = dest ? Api + ((bool?)job["viaTSASign"] == true ? "TSASign/GetXMLbyte" : "RENBELIXBatch/GetXMLbyte") : null,
+                GetbytexmlApi = dest && (bool?)job["noGetbytexmlApi"] != true ? Api + ((bool?)job["viaTSASign"] == true ? "TSASign/GetXMLbyte" : "RENBELIXBatch/GetXMLbyte") : null,
             });
             r.RenbelixBatchDisplaydata.Add(new RenbelixBatchDisplay
             {
@@ -529,6 +543,7 @@ namespace RENBELIX.Portal
             Docs d = DocsOf(job);
             JToken b = job["bills"][0];
             if ((bool?)job["pdfCallFails"] == true) return ("null", Tag(job) + "PDF call failed: answered null, no PDF given");
+            if (job["pdfCallStatus"] != null) throw new Refused((int)job["pdfCallStatus"], Tag(job) + "PDF store unavailable");
             if (req.fileName != S(b, "file") || req.folderName != S(b, "folder") || req.SanctionId != (int)b["sanctionId"])
                 throw new Refused(404, "no e-bill " + req.folderName + "/" + req.fileName + " of sanction " + req.SanctionId);
             var r = new EbillGetPDFbyteData { ResponseStatus = "OK", PageNo = d.Pages[0] };

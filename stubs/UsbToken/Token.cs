@@ -4,7 +4,8 @@
 // key containers report Removable = true, CurrentUser\My lists the token's certificates with their
 // private keys (loaded from the token image, a PFX whose password is the PIN), and the token
 // provider's default key container holds the token's key.
-// USBTOKEN_IMAGE = PFX path (default stubs/.out/token.pfx above this exe; "none" = no token),
+// USBTOKEN_IMAGE = PFX path, or several joined by ':' for a token holding several certificates
+// (default stubs/.out/token.pfx above this exe; "none" = no token),
 // USBTOKEN_PIN = PIN (default 1234).
 using System;
 using System.IO;
@@ -66,16 +67,13 @@ namespace UsbToken
             Insert((string)domain.GetData("UsbToken.Image"), (string)domain.GetData("UsbToken.Pin"));
         }
 
-        /// <summary>Inserts the token into the current AppDomain ("none" or a missing file: no token).</summary>
+        /// <summary>Inserts the token into the current AppDomain ("none" or a missing file: no token); the first image's key is the default container's.</summary>
         public static void Insert(string imagePath, string pin)
         {
-            certificates = new X509Certificate2[0];
-            if (!string.IsNullOrEmpty(imagePath) && imagePath != "none" && File.Exists(imagePath))
-            {
-                var image = new X509Certificate2Collection();
-                image.Import(imagePath, pin, X509KeyStorageFlags.Exportable);
-                certificates = image.Cast<X509Certificate2>().Where(c => c.HasPrivateKey).ToArray();
-            }
+            var image = new X509Certificate2Collection();
+            foreach (string path in (imagePath ?? "none").Split(Path.PathSeparator).Where(File.Exists))
+                image.Import(path, pin, X509KeyStorageFlags.Exportable);
+            certificates = image.Cast<X509Certificate2>().Where(c => c.HasPrivateKey).ToArray();
             using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
                 store.Open(OpenFlags.ReadWrite); // CurrentUser\My exists on Windows; Mono makes it on first write open
             if (Harmony.HasAnyPatches("renbelix.usbtoken"))
