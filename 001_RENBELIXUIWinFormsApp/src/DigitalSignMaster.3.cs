@@ -75,7 +75,7 @@ namespace RENBELIX.UI.WinFormsApp
                     strPreMessage = GetCertificateDetailsRunTime(_appParameters.CertSerialNumber, out errorMsg);
                     if (strPreMessage != string.Empty && strPreMessage != "" && !(strPreMessage.Contains("Error")))
                     {
-                        if (_appParameters.CertSerialNumber == strPreMessage)
+                        if (_appParameters.CertSerialNumber.Trim() == strPreMessage)
                         {
                             var certResult = LoadCertificate(_appParameters.CertSerialNumber);
                             if (certResult.Item1)
@@ -127,7 +127,7 @@ namespace RENBELIX.UI.WinFormsApp
 
                                             if (null != _appParameters.SampleXML && _appParameters.SampleXML != "")
                                             {
-                                                _ = _appParameters.SampleXML.Split('/');
+                                                splitString = _appParameters.SampleXML.Split('/');
                                             }
                                             else
                                             {
@@ -214,7 +214,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                         }
                                                         else
                                                         {
-                                                            GetSignedXMLData = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].GetbytexmlApi.ToString();
+                                                            GetSignedXMLData = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].InternalApiBaseAdd.ToString();
                                                         }
                                                     }
 
@@ -261,6 +261,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                 catch (Exception ex)
                                                 {
                                                     MessageBox.Show("Error :" + ex.Message.ToString() + "Inner Exception :" + ex.Message.ToString());
+                                                    return;
                                                 }
                                             }
                                             else
@@ -332,6 +333,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                 catch (Exception ex)
                                                 {
                                                     MessageBox.Show("Error :" + ex.Message.ToString() + "Inner Exception :" + ex.InnerException?.ToString());
+                                                    return;
                                                 }
                                             }
                                             #endregion
@@ -442,6 +444,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                 {
                                                     string strErr = ex.Message + "inner :" + ex.InnerException?.Message;
                                                     MessageBox.Show(strErr, "Error", MessageBoxButtons.OK);
+                                                    return;
                                                 }
                                                 content1 = new StringContent(strFormData, Encoding.UTF8, "application/json");
                                                 response = httpClient.PostAsync(_appParameters.OutputFilePath, content1).Result;
@@ -602,6 +605,7 @@ namespace RENBELIX.UI.WinFormsApp
                 catch (Exception ex)
                 {
                     MessageBox.Show("Digital Sign Error" + ex.Message + "Inner exception" + ex.InnerException?.ToString(), "warning!", MessageBoxButtons.OK);
+                    throw;
                 }
             }
             return strXmlSignNode;
