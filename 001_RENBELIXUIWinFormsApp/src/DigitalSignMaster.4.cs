@@ -441,7 +441,7 @@ namespace RENBELIX.UI.WinFormsApp
             catch (Exception ex)
             {
                 MessageBox.Show("Error :" + ex.Message);
-                if(renbeLixEnroll!=null)
+                if(renbeLixEnroll!=null && renbeLixEnroll.DisplayProperties.Count > 0)
                    EventLogs.Logger("Error while constructor Renbelix Enrollment form. Msg: " + ex.Message + " StackTrace: " + ex.StackTrace + " RENBELIXType: " + renbeLixEnroll.DisplayProperties[0].RENBELIXType + " Function: ConstructorRENBELIXEnrollment",EnumList.EventKeys.E_UI);
                 else
                    EventLogs.Logger("Error while constructor Renbelix Enrollment form. Msg: " + ex.Message + " StackTrace: " + ex.StackTrace + " RENBELIXType: SupplierImpärojectRENBELIX" + " Function: ConstructorRENBELIXEnrollment",EnumList.EventKeys.E_UI);
@@ -492,7 +492,7 @@ namespace RENBELIX.UI.WinFormsApp
 
                                                 for (int j = 0; j < ext.Count; j++)// going through all the key usage extensions of the current certificate
                                                 {
-                                                    if (X509KeyUsageFlags.DigitalSignature.ToString().Trim().ToLower() == X509KeyUsageFlags.DigitalSignature.ToString().Trim().ToLower())
+                                                    if (ext[j].KeyUsages.HasFlag(X509KeyUsageFlags.DigitalSignature))
                                                     {
                                                         useSelectedCertificate = certs1[i];
                                                         j = ext.Count + 1;

@@ -86,7 +86,7 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                     else if (array2Owner[0].Trim().ToUpper() == "OU")
                     {
-                        if (objRenbelix.RenbelixOwnerOrganizationUnit != null && objRenbelix.RenbelixOwnerOrganizationUnit != string.Empty && objRenbelix.RenbelixOwnerOrganizationUnit != string.Empty)
+                        if (txtOwnerOrganizationUnit.Text != string.Empty)
                         {
                             txtOwnerOrganizationUnit.Text = txtOwnerOrganizationUnit.Text + " - " + array2Owner[1].ToString();
                         }
@@ -193,7 +193,7 @@ namespace RENBELIX.UI.WinFormsApp
 
         private void DgPurpose_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == 2)
+            if (e.ColumnIndex == 2 && e.RowIndex >= 0)
             {
                 if (MessageBox.Show("Do you want to Delete the Record?", "Deletion Confimation?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
@@ -417,7 +417,7 @@ namespace RENBELIX.UI.WinFormsApp
                                         XDocument xd = new XDocument();
                                         xd.Declaration = new XDeclaration("1.0", "utf-8", "yes");
                                         xd.Document.Add(Root);
-                                        var rsa = new RSACryptoServiceProvider(cspRsaProvider);
+                                        var rsa = (RSACryptoServiceProvider)certtificateData.PrivateKey;
                                         RSAParameters parameters = rsa.ExportParameters(false);
                                         Exponent = parameters.Exponent;
                                         Modulus = parameters.Modulus;
@@ -638,6 +638,11 @@ namespace RENBELIX.UI.WinFormsApp
 
         private void SetUserDetails(AppParameters odata)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new MethodInvoker(() => SetUserDetails(odata)));
+                return;
+            }
             try
             {
                 if (odata != null)

@@ -129,7 +129,7 @@ namespace RENBELIX.UI.WinFormsApp
                                 if (userCAdate < 0 && userCArootdate < 0)
                                 {
 
-                                    IsValid = true;
+                                    IsValid = UserMessage == string.Empty;
                                 }
                                 else
                                 {
@@ -155,7 +155,7 @@ namespace RENBELIX.UI.WinFormsApp
                                             if (userCArootdate < 0 && userCAdate < 0)
                                             {
 
-                                                IsValid = true;
+                                                IsValid = UserMessage == string.Empty;
                                             }
                                             else
                                             {
@@ -240,7 +240,7 @@ namespace RENBELIX.UI.WinFormsApp
                 {
 
                     int userCAdate = DateTime.Compare(rootdate.ValidateDate, UserCertificate.NotAfter);
-                    int userCArootdate = DateTime.Compare(UserCertificate.NotAfter, UserCertificate.NotAfter);
+                    int userCArootdate = DateTime.Compare(DateTime.Now, UserCertificate.NotAfter);
                     if (userCAdate < 0 && userCArootdate < 0)
                     {
 
@@ -556,7 +556,7 @@ namespace RENBELIX.UI.WinFormsApp
             }
             catch (Exception epefmsex)
             {
-
+                MessageBox.Show("Error :" + epefmsex.Message);
             }
         }
 
@@ -580,7 +580,7 @@ namespace RENBELIX.UI.WinFormsApp
                         if (RenbelixSerialNumber != string.Empty && RenbelixSerialNumber != "" && !RenbelixSerialNumber.Contains("Error"))
                         {
 
-                            if (ppoSign.DisplayProperties[0].RENBELIXSerialNumber == RenbelixSerialNumber)
+                            if (ppoSign.DisplayProperties[0].RENBELIXSerialNumber.Trim() == RenbelixSerialNumber)
                             {
                                 var certload = LoadCertificate(ppoSign.DisplayProperties[0].RENBELIXSerialNumber);
                                 UserCertificate = certload.certificate;
@@ -670,7 +670,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                     data.strXmlSignNode = strXmlSignNode;
                                                     data.ProcedureName = ppoSign.PensionUserDetails[0].ProcedureName;
                                                     data.procedureParam = ppoSign.procedureParam;
-                                                    var JSONDataCommon = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(data);
+                                                    var JSONDataCommon = js.Serialize(data);
                                                     var ContentCommon = new StringContent(JSONDataCommon, Encoding.UTF8, "application/json");
                                                     var httpCommonResponse = httpClient.PostAsync(ppoSign.PensionUserDetails[0].InternalApiBaseAdd, ContentCommon).Result;
                                                     if (httpCommonResponse.IsSuccessStatusCode)
