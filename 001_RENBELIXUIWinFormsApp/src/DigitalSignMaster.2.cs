@@ -260,8 +260,9 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("Error :" + ex.Message);
             }
         }
 
@@ -513,8 +514,9 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("Error :" + ex.Message);
             }
         }
     }

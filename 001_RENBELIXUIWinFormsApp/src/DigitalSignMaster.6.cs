@@ -36,7 +36,7 @@ namespace RENBELIX.UI.WinFormsApp
 
         if (certDetails != string.Empty && certDetails != "" && !certDetails.Contains("Error"))
         {
-          if (!string.IsNullOrEmpty(certDetails) && this._clsWinRENBELIXParameters.RenbelixSerialNumber == certDetails)
+          if (!string.IsNullOrEmpty(certDetails) && this._clsWinRENBELIXParameters.RenbelixSerialNumber.Trim() == certDetails)
           {
             this.lblProcessing3.Text = "Please wait.......";
             this.lblProcessing3.Visible = true;
@@ -100,7 +100,7 @@ namespace RENBELIX.UI.WinFormsApp
                 commonData.WindowLoggedInUserName = Environment.UserName;
                 try
                 {
-                  string s = new JavaScriptSerializer().Serialize((object) commonData);
+                  string s = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Serialize((object) commonData);
                   HttpContent content = (HttpContent) new StringContent(s, Encoding.UTF8, "application/json");
                   HttpResponseMessage result = httpClient.PostAsync(this._appParameters.OutputFilePath, content).Result;
                   if (result.IsSuccessStatusCode)
@@ -295,15 +295,15 @@ namespace RENBELIX.UI.WinFormsApp
         
         if (flag)
         {
-          foreach (IPAddress ip in Dns.GetHostEntry(Dns.GetHostName()).AddressList)
+          foreach (IPAddress ip in NetworkInterface.GetAllNetworkInterfaces().First(ni => ni.Description.Contains("Cisco")).GetIPProperties().UnicastAddresses.Select(u => u.Address))
           {
             if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
               string[] LocalIps = LocalIpAddress.Split(',');
-              string vndIp = ((IEnumerable<string>) LocalIps).Where<string>((Func<string, bool>) (vnd => vnd.Contains(ip.ToString()))).First<string>().ToString();
+              string vndIp = ((IEnumerable<string>) LocalIps).Where<string>((Func<string, bool>) (vnd => vnd == ip.ToString())).FirstOrDefault<string>();
               if (!string.IsNullOrEmpty(vndIp))
               {
-                LocalIpAddress = LocalIpAddress.Replace(vndIp, "");
+                LocalIpAddress = string.Join(",", LocalIps.Where(vnd => vnd != vndIp));
                 if (LocalIpAddress.StartsWith(","))
                   LocalIpAddress = LocalIpAddress.Substring(1);
                 VpnIpAddress = ip.ToString();
@@ -346,7 +346,7 @@ namespace RENBELIX.UI.WinFormsApp
           renbelixSerialNumber = GetCertificateDetailsRunTime(ebillSign.DisplayProperties[0].RENBELIXSerialNumber, out insertedRENBELIXSerialNumber);
           if (renbelixSerialNumber != string.Empty && renbelixSerialNumber != "" && !renbelixSerialNumber.Contains("Error"))
           {
-            if (!string.IsNullOrEmpty(renbelixSerialNumber) && ebillSign.DisplayProperties[0].RENBELIXSerialNumber == renbelixSerialNumber)
+            if (!string.IsNullOrEmpty(renbelixSerialNumber) && ebillSign.DisplayProperties[0].RENBELIXSerialNumber.Trim() == renbelixSerialNumber)
             {
               (bool certificate_Status, string certificate_Message, X509Certificate2 certTempData) = this.LoadCertificate(ebillSign.DisplayProperties[0].RENBELIXSerialNumber);
               certificate = certTempData;
@@ -396,7 +396,7 @@ namespace RENBELIX.UI.WinFormsApp
                       string responseStr = result.Content.ReadAsStringAsync().Result;
                       EbillGetPDFbyteData ebillGetPDFbyteData = JsonConvert.DeserializeObject<EbillGetPDFbyteData>(responseStr);
                       JavaScriptSerializer serializer = new JavaScriptSerializer();
-                      jsonSerializer.MaxJsonLength = 999999999;
+                      serializer.MaxJsonLength = 999999999;
 
                       byte[] pdfBytes = Convert.FromBase64String(ebillGetPDFbyteData.base64PDFbyte);
                       if (pdfBytes.Length != 0)
@@ -408,7 +408,7 @@ namespace RENBELIX.UI.WinFormsApp
                         }
                         ebillData.ProcedureName = ebillSign.EbillUserDetails[0].ProcedureName;
                         ebillData.procedureParam = ebillSign.procedureParam;
-                        string str2 = new JavaScriptSerializer().Serialize((object)ebillData);
+                        string str2 = serializer.Serialize((object)ebillData);
                         HttpContent content2 = (HttpContent)new StringContent(str2, Encoding.UTF8, "application/json");
                         HttpResponseMessage result2 = httpClient.PostAsync(ebillSign.EbillUserDetails[0].InternalApiBaseAdd, content2).Result;
                         if (result2.IsSuccessStatusCode)
@@ -431,6 +431,8 @@ namespace RENBELIX.UI.WinFormsApp
                       else
                         MessageBox.Show("File not found for digital Sign", "Caption", MessageBoxButtons.OK);
                     }
+                    else
+                      this.ShowMessage(this.lblProcessing3, "Server not responding. Please try after some time.");
                     this._appParameters = (AppParameters)null;
                   }
                   catch (Exception ex)

@@ -77,7 +77,7 @@ namespace RENBELIX.UI.WinFormsApp
                         {
                             // Checks again that the returned serial equals the enrolled serial
                             // before the certificate is loaded by that same serial.
-                            if (this.ebillSign.DisplayProperties[0].RENBELIXSerialNumber == strReturnValue)
+                            if (this.ebillSign.DisplayProperties[0].RENBELIXSerialNumber.Trim() == strReturnValue)
                             {
                                 (bool isLoadSuccess, string strLoadCertificateError, X509Certificate2 cert) =
                                     this.LoadCertificate(this.ebillSign.DisplayProperties[0].RENBELIXSerialNumber);
@@ -282,7 +282,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                             // InternalApiBaseAdd rather than to the PDF
                                                             // endpoint.
                                                             string jsonebill =
-                                                                new JavaScriptSerializer().Serialize(ebill);
+                                                                js.Serialize(ebill);
                                                             HttpContent httpContent = new StringContent(
                                                                 jsonebill,
                                                                 Encoding.UTF8, "application/json");
@@ -337,6 +337,11 @@ namespace RENBELIX.UI.WinFormsApp
                                                             MessageBoxButtons.OK);
                                                     }
 
+                                                }
+                                                else
+                                                {
+                                                    this.ShowMessage(this.lblProcessing3,
+                                                        "Server not responding. Please try after some time.");
                                                 }
 
                                                 // Cleared after every completed PDF-mode exchange,
@@ -437,8 +442,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                                     .InternalApiBaseAdd,
                                                                 httpcontentsignparam)
                                                             .Result;
-                                                    // A non-success status shows no message and leaves
-                                                    // the form open with the button disabled.
+                                                    // A non-success status is reported as in PDF mode.
                                                     if (httpsignparamresponse.IsSuccessStatusCode)
                                                     {
                                                         SignatureApiResponse strApiResponse =
@@ -449,6 +453,14 @@ namespace RENBELIX.UI.WinFormsApp
                                                         this.lblProcessing3.Visible = true;
                                                         this.lblProcessing3.Text = strApiResponse.ResponseStatus;
                                                         MessageBox.Show(strApiResponse.ResponseStatus,
+                                                            "Caption",
+                                                            MessageBoxButtons.OK);
+                                                        this.Close();
+                                                    }
+                                                    else
+                                                    {
+                                                        MessageBox.Show(
+                                                            "RENBELIX has not been applied in Multiple file.Please try again after sometime.",
                                                             "Caption",
                                                             MessageBoxButtons.OK);
                                                         this.Close();
