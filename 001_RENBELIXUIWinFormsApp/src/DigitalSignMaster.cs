@@ -116,7 +116,7 @@ namespace RENBELIX.UI.WinFormsApp
                             HttpResponseMessage _res = client.PostAsync(Data.OutputFilePath, contents).Result;
                             if (_res.IsSuccessStatusCode)
                             {
-                                clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer().Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
+                                clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
                                 var clientIp = GetLocalIPAddress();
                                 _clsWinRENBELIXParameters.WinClientIP = (clientIp.IPAddress);
                                 _clsWinRENBELIXParameters.MACAddress = clientIp.MC;
@@ -172,13 +172,13 @@ namespace RENBELIX.UI.WinFormsApp
                             else
                             {
                                 ShowMessage(lblProcessing3, "Server not responding. Please try after some time.");
-                                this.Close();
+                                this.Load += (sender, e) => this.Close();
                             }
                         }
                         catch (Exception ex)
                         {
                             ShowMessage(lblProcessing3, "Server not responding. Please try after some time.");
-                            this.Close();
+                            this.Load += (sender, e) => this.Close();
                         }
                     }
                 }
@@ -235,8 +235,9 @@ namespace RENBELIX.UI.WinFormsApp
                         List<clsPurpose> lstPurpose = (List<clsPurpose>)PurposeSerializer.Deserialize(Purposes, typeof(List<clsPurpose>));
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show("Error :" + ex.Message);
                 }
             }
         }
@@ -282,6 +283,7 @@ namespace RENBELIX.UI.WinFormsApp
                 }
                 catch (Exception)
                 {
+                    ShowMessage(lblProcessing, renbeLixEnroll.DisplayProperties[0].LblServerNotRespondingMsg);
                 }
             }
         }
@@ -318,6 +320,7 @@ namespace RENBELIX.UI.WinFormsApp
                         var Serializer = new JavaScriptSerializer();
                         string serializeJson = Serializer.Serialize(getRequestData);
                         HttpContent contents = new StringContent(serializeJson, System.Text.Encoding.UTF8, "application/json");
+                        renbeLixBatchSign = null;
                         try
                         {
                             HttpResponseMessage res = client.PostAsync(url, contents).Result;
@@ -403,6 +406,7 @@ namespace RENBELIX.UI.WinFormsApp
                         var Serializer = new JavaScriptSerializer();
                         string serializeJson = Serializer.Serialize(getRequestData);
                         HttpContent contents = new StringContent(serializeJson, System.Text.Encoding.UTF8, "application/json");
+                        renbeLixEnroll = null;
                         try
                         {
                             HttpResponseMessage res = client.PostAsync(url, contents).Result;
@@ -436,6 +440,7 @@ namespace RENBELIX.UI.WinFormsApp
                             catch (Exception ex)
                             {
                                 MessageBox.Show("Error :" + ex.Message);
+                                return;
                             }
                             SetUserDetails(this._appParameters);
                             Thread th = new Thread(() =>
@@ -475,7 +480,7 @@ namespace RENBELIX.UI.WinFormsApp
                         HttpResponseMessage _res = client.PostAsync(value.OutputFilePath, contents).Result;
                         if (_res.IsSuccessStatusCode)
                         {
-                            clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer().Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
+                            clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
                             clientIp = GetLocalIPAddress();
                             _clsWinRENBELIXParameters.WinClientIP = (clientIp.IPAddress);
                             _clsWinRENBELIXParameters.MACAddress = clientIp.MC;

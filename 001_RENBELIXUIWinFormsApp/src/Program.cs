@@ -88,6 +88,11 @@ namespace RENBELIX.UI.WinFormsApp
                     return;
                 }
             }
+            else if (!isNew)
+            {
+                MessageBox(IntPtr.Zero, "RENBELIX utility already running.", "Attention!", 0);
+                return;
+            }
 
             if (args.Length != 0)
             {
@@ -114,7 +119,7 @@ namespace RENBELIX.UI.WinFormsApp
                             getapidata.RequestID = Convert.ToInt32(strSplitArray[1]);
                             getapidata.SessionID = strSplitArray[0];
 
-                            string baseUrl = strSplitArray[2] + ":" + strSplitArray[3];
+                            string baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
 
                         HttpClient client = new HttpClient();
                             var json = new JavaScriptSerializer().Serialize(getapidata);
@@ -329,7 +334,7 @@ namespace RENBELIX.UI.WinFormsApp
                             string baseUrl = string.Empty;
                             if(strSplitArray.Length == 3 || strSplitArray.Length == 4)
                             {
-                                baseUrl = strSplitArray[2] + ":" + strSplitArray[3];
+                                baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
                             }                        
                             HttpClient client = new HttpClient();
                         EbillSign obj = null;
@@ -393,7 +398,7 @@ namespace RENBELIX.UI.WinFormsApp
                             string baseUrl = string.Empty;
                             if (strSplitArray.Length == 3 || strSplitArray.Length == 4)
                             {
-                                baseUrl = strSplitArray[2] + ":" + strSplitArray[3];
+                                baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
                             }
                             HttpClient client = new HttpClient();
                             PPOSign obj = null;
@@ -458,7 +463,7 @@ namespace RENBELIX.UI.WinFormsApp
                             string baseUrl = string.Empty;
                             if (strSplitArray.Length == 3 || strSplitArray.Length == 4)
                             {
-                                baseUrl = strSplitArray[2] + ":" + strSplitArray[3];
+                                baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
                             }
                             HttpClient client = new HttpClient();
                             EbillSign obj = null;
@@ -530,7 +535,7 @@ namespace RENBELIX.UI.WinFormsApp
                 // Start Self Hosting API
                 var config = new HttpSelfHostConfiguration("http://localhost:8080");
 
-                config.EnableCors(new EnableCorsAttribute("*", "*", "*"));
+                config.EnableCors(new EnableCorsAttribute("https://portal.example,https://training.portal.example", "*", "*"));
                 config.MaxReceivedMessageSize = 50000000;
                 config.Routes.MapHttpRoute(
                     "API Default", "api/{controller}/{id}",
@@ -637,14 +642,14 @@ namespace RENBELIX.UI.WinFormsApp
                     {
                         if (vpnNi.OperationalStatus == OperationalStatus.Up)
                         {
-                            foreach (var ip in host.AddressList)
+                            foreach (var ip in vpnNi.GetIPProperties().UnicastAddresses.Select(u => u.Address))
                             {
                                 if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                                 {
-                                    var SplitClientIPAddress = ClientIP.Split(',').Where(vnd => vnd.Contains(ip.ToString())).First().ToString();
+                                    var SplitClientIPAddress = ClientIP.Split(',').Where(vnd => vnd == ip.ToString()).FirstOrDefault();
                                     if (!string.IsNullOrEmpty(SplitClientIPAddress))
                                     {
-                                        ClientIP = ClientIP.Replace(SplitClientIPAddress, "");
+                                        ClientIP = string.Join(",", ClientIP.Split(',').Where(vnd => vnd != SplitClientIPAddress));
                                         if (ClientIP.StartsWith(",")) ClientIP = ClientIP.Substring(1);
                                         VPNIP = ip.ToString();
                                         break;
