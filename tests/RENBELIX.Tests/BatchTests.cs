@@ -9,9 +9,12 @@ namespace RENBELIX.Tests
     public class BatchTests
     {
         // batch1: the file comes through GetbytexmlApi (signed destination folder and file set);
-        // batch2: through the fixed training GetSignXMLbyte address, a file signed once before.
+        // batch2: through the fixed training GetSignXMLbyte address, a file signed once before;
+        // batchsample: the portal names the file as SampleXML "folder/file"; batchnoapi: no GetbytexmlApi, the file comes from InternalApiBaseAdd.
         [Theory]
         [InlineData("batch1", "PB-2024-25-0017", "4", "PAY_PB-2024-25-0017_L1.xml", "(1 signature(s)) signature verified")]
+        [InlineData("batchsample", "PB-2024-25-0017", "4", "PAY_PB-2024-25-0017_L1.xml", "(1 signature(s)) signature verified")]
+        [InlineData("batchnoapi", "PB-2024-25-0017", "4", "PAY_PB-2024-25-0017_L1.xml", "(1 signature(s)) signature verified")]
         [InlineData("batch2", "PB-2024-25-0021", "3", "signed-PAY_PB-2024-25-0021.xml", "(2 signature(s)) signature verified")]
         public void BatchByLaunchUrlIsSignedAndVerifiedAtThePortalTests(string job, string batchNo, string bills, string signedFile, string found)
         {
@@ -37,6 +40,35 @@ namespace RENBELIX.Tests
                 Assert.Equal("4", run.Window.Text("txtNumberbills"));
                 Assert.Equal("599630.50", run.Window.Text("txtTotalNetAmnt"));
                 SignAndCheck(run, results, "PAY_PB-2024-25-0017_L1.xml", "(1 signature(s)) signature verified");
+            }
+        }
+
+        // A withdrawn batch sent after another: the earlier batch is not shown again as if it were the new one.
+        [Fact]
+        public void WithdrawnBatchSentAfterAnotherIsRefusedTests()
+        {
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token1))
+            {
+                Assert.True(run.Window.WaitForWindow());
+                Assert.StartsWith("200", Portal.Send("batch1"));
+                Assert.Equal("PB-2024-25-0017", run.Window.Text("txtBatchNo"));
+                Assert.StartsWith("200", Portal.Send("batchgone"));
+                Assert.NotNull(run.Window.WaitForMessage("MIVIVO Session and RequestID is not valid", 10));
+            }
+        }
+
+        // A payment file that does not parse: the error is shown and no empty submission is posted.
+        [Fact]
+        public void BrokenPaymentFileIsNotSubmittedTests()
+        {
+            string results = UtilityRun.PortalResults("batchbroken");
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.LaunchUrl("batchbroken")))
+            {
+                Assert.True(run.Window.WaitForWindow());
+                run.Window.Click("btnDigitalSign");
+                Assert.NotNull(run.Window.WaitForMessage("Error :"));
+                Assert.Null(run.Window.WaitForMessage("Response Message :", 5));
+                Assert.False(File.Exists(results));
             }
         }
 

@@ -36,17 +36,31 @@ namespace RENBELIX.Tests
             }
         }
 
-        [Fact]
-        public void PdfRequestIsSignedAndVerified()
+        // commonscan: a scanned annexure makes the PDF's base64 longer than the serializer's default limit.
+        [Theory]
+        [InlineData("commonpdf", "3/3")]
+        [InlineData("commonscan", "4/4")]
+        public void PdfRequestIsSignedAndVerified(string job, string page)
         {
-            string results = UtilityRun.PortalResults("commonpdf");
-            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl("commonpdf")))
+            string results = UtilityRun.PortalResults(job);
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl(job)))
             {
                 Assert.True(run.Window.WaitForWindow());
                 run.Window.Click("btnAction");
 
-                Assert.Contains(" Verified: Sanction Order Approval SO_2024-25-0144.pdf PDF signature Signature1 on page 3/3 verified (Officer One, serial 5A1E0001); Sanction Order Approval SO_2024-25-0144.pdf: RSA signature of its SHA-512 hash verified", File.ReadAllText(results));
+                Assert.Contains(" Verified: Sanction Order Approval SO_2024-25-0144.pdf PDF signature Signature1 on page " + page + " verified (Officer One, serial 5A1E0001); Sanction Order Approval SO_2024-25-0144.pdf: RSA signature of its SHA-512 hash verified", File.ReadAllText(results));
                 Assert.Contains(run.Window.Messages, m => m.StartsWith("Verified: Sanction Order Approval"));
+            }
+        }
+
+        // A request the portal no longer serves: the message, then the utility ends.
+        [Fact]
+        public void WithdrawnRequestShowsTheMessageAndEnds()
+        {
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl("commongone")))
+            {
+                Assert.NotNull(run.Window.WaitForMessage("Server not responding. Please try after some time."));
+                Assert.True(run.Window.HasEnded(30));
             }
         }
 

@@ -25,23 +25,29 @@ namespace RENBELIX.Tests
             return File.Exists(path) ? File.ReadAllText(path) : null;
         }
 
-        [Fact]
-        public void EbillLaunchUrlLeavesAVerifiedSignedPdfTests()
+        // ebillscan: a scanned annexure makes the signed PDF's base64 longer than the serializer's default limit.
+        [Theory]
+        [InlineData("ebill", "3/4")]
+        [InlineData("ebillscan", "3/5")]
+        public void EbillLaunchUrlLeavesAVerifiedSignedPdfTests(string job, string page)
         {
-            using (UtilityRun run = Launch("ebill", UtilityRun.Token1))
+            using (UtilityRun run = Launch(job, UtilityRun.Token1))
             {
                 Assert.Equal("SAN-2024-25-118", run.Window.Text("lbl1"));
                 run.Window.Click("btnEbillSign");
                 string answer = run.Window.WaitForMessage("");
-                Assert.StartsWith("Verified: e-bill EB-2024-25-00412 PDF signature Signature1 on page 3/4 verified", answer);
-                Assert.Contains(answer, Stored("ebill", "results.txt"));
+                Assert.StartsWith("Verified: e-bill EB-2024-25-00412 PDF signature Signature1 on page " + page + " verified", answer);
+                Assert.Contains(answer, Stored(job, "results.txt"));
             }
         }
 
-        [Fact]
-        public void MultiplePdfModeSignsEveryPdfInOnePostTests()
+        // multiscan: each signed PDF within the serializer's default limit, all three together beyond it.
+        [Theory]
+        [InlineData("multipdf")]
+        [InlineData("multiscan")]
+        public void MultiplePdfModeSignsEveryPdfInOnePostTests(string job)
         {
-            using (UtilityRun run = Launch("multipdf", UtilityRun.Token1))
+            using (UtilityRun run = Launch(job, UtilityRun.Token1))
             {
                 run.Window.Click("btnMultipleEsign");
                 string answer = run.Window.WaitForMessage("");
@@ -65,17 +71,30 @@ namespace RENBELIX.Tests
             }
         }
 
-        // The second officer's token, and the portal's PDF call giving no PDF: a message, nothing posted.
+        // The second officer's token, the portal's PDF call giving no PDF or an error status: a message, nothing posted.
         [Theory]
-        [InlineData("ebill", "token2.pfx", "Inserted digital token device serial number :(")]
-        [InlineData("ebillnopdf", "token.pfx", "Server not responding. Please try after some time.")]
-        public void EbillErrorShowsItsMessageAndPostsNothingTests(string job, string token, string message)
+        [InlineData("ebill", "token2.pfx", "btnEbillSign", "Inserted digital token device serial number :(")]
+        [InlineData("ebillnopdf", "token.pfx", "btnEbillSign", "Server not responding. Please try after some time.")]
+        [InlineData("ebillpdf503", "token.pfx", "btnEbillSign", "Server not responding. Please try after some time.")]
+        [InlineData("multipdf503", "token.pfx", "btnMultipleEsign", "Server not responding. Please try after some time.")]
+        public void EbillErrorShowsItsMessageAndPostsNothingTests(string job, string token, string button, string message)
         {
             using (UtilityRun run = Launch(job, Path.Combine(UtilityRun.Root, "stubs", ".out", token)))
             {
-                run.Window.Click("btnEbillSign");
+                run.Window.Click(button);
                 Assert.NotNull(run.Window.WaitForMessage(message));
                 Assert.Null(Stored(job, "received-SaveSignedPDF.json"));
+            }
+        }
+
+        // Launch data of three parts (an address with no scheme): the utility still opens its window.
+        [Fact]
+        public void EbillLaunchDataInThreePartsOpensTheWindowTests()
+        {
+            string launch = "DSCSETUP:launch%5Eportal%5E" + CustomClass.Encrypt("ebill pdf sign") + "%5E" + CustomClass.Encrypt("S3001-8K1B:3001:localhost/RenbelixWinApi/api/Ebill/GetEbillDetails");
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, launch))
+            {
+                Assert.True(run.Window.WaitForWindow());
             }
         }
 

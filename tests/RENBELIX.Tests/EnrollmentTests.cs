@@ -71,6 +71,27 @@ namespace RENBELIX.Tests
                 run.Window.ClickCell("dgPurpose", 2, 0);
                 Assert.NotNull(run.Window.WaitForMessage("Do you want to Delete the Record?"));
                 Assert.Equal(new[] { "E-Bill Signing" }, run.Window.Cells("dgPurpose", 1));
+
+                run.Window.ClickColumnHeader("dgPurpose", "DgPurpose_CellContentClick", 2);
+                Assert.Equal(new[] { "E-Bill Signing" }, run.Window.Cells("dgPurpose", 1));
+            }
+        }
+
+        // A token holding two certificates, the first one's key in the default container: the chosen certificate's own key signs.
+        [Fact]
+        public void OnATokenWithTwoCertificatesTheChosenOnesKeySigns()
+        {
+            UtilityRun.PortalResults("enroll");
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token2 + Path.PathSeparator + UtilityRun.Token1, Portal.Portal.LaunchUrl("enroll")))
+            {
+                Assert.True(run.Window.WaitForWindow());
+                Assert.Equal(new[] { "Select certificate", "Officer Two [ 5A1E0002 ]", "Officer One [ 5A1E0001 ]" }, run.Window.Items("comboBox1"));
+                run.Window.Choose("comboBox1", 2);
+                run.Window.Click("btnAddPurpose");
+                run.Window.Click("btnRENBELIXEnroll");
+
+                Assert.StartsWith("Verified: ", run.Window.WaitForMessage("certificate 5A1E0001"));
+                Assert.Contains("certificate 5A1E0001 (Officer One", Results("enroll"));
             }
         }
 

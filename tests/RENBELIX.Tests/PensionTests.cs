@@ -13,20 +13,23 @@ namespace RENBELIX.Tests
 {
     public class PensionTests
     {
-        [Fact]
-        public void PensionOrderSignedByLaunchUrlIsVerifiedAtThePortal()
+        // pensionscan: a scanned annexure makes the signed PDF's base64 longer than the serializer's default limit.
+        [Theory]
+        [InlineData("pension2", "Lakshmi Menon", "PPO-2024-000744")]
+        [InlineData("pensionscan", "Ramesh Kulkarni", "PPO-2024-000731")]
+        public void PensionOrderSignedByLaunchUrlIsVerifiedAtThePortal(string job, string pensioner, string ppo)
         {
-            string results = UtilityRun.PortalResults("pension2");
-            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl("pension2")))
+            string results = UtilityRun.PortalResults(job);
+            using (UtilityRun run = new UtilityRun(UtilityRun.Token1, Portal.Portal.LaunchUrl(job)))
             {
                 Assert.True(run.Window.WaitForWindow());
-                Assert.Contains("Lakshmi Menon", run.Window.Texts("tabPage3"));
+                Assert.Contains(pensioner, run.Window.Texts("tabPage3"));
                 run.Window.Click("btnePPoSign");
 
                 // the PDF signed on the page the portal named (3 of 4), the XML signed, all by the enrolled certificate
                 string result = File.ReadAllText(results);
-                Assert.Contains(" Verified: PPO PPO-2024-000744 PDF signature Signature1 on page 3/4 verified (Officer One, serial 5A1E0001); PPO XML PPO-2024-000744.xml signature verified", result);
-                Assert.Contains(run.Window.Messages, m => m.StartsWith("Verified: PPO PPO-2024-000744"));
+                Assert.Contains(" Verified: PPO " + ppo + " PDF signature Signature1 on page 3/4 verified (Officer One, serial 5A1E0001); PPO XML " + ppo + ".xml signature verified", result);
+                Assert.Contains(run.Window.Messages, m => m.StartsWith("Verified: PPO " + ppo));
             }
         }
 

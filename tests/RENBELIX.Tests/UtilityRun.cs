@@ -231,5 +231,11 @@ namespace RENBELIX.Tests
         {
             OnWindow(() => AccessTools.Method(typeof(DataGridView), "OnCellContentClick").Invoke(Find(gridName), new object[] { new DataGridViewCellEventArgs(column, row) }));
         }
+
+        /// <summary>Clicks a grid's column header: Windows reports it to the window's handler as a content click on row -1 (Mono's grid does not).</summary>
+        public void ClickColumnHeader(string gridName, string handler, int column)
+        {
+            OnWindow(() => AccessTools.Method(Form.GetType(), handler).Invoke(Form, new object[] { Find(gridName), new DataGridViewCellEventArgs(column, -1) }));
+        }
     }
 }
