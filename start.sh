@@ -21,4 +21,4 @@ if [ -z "${DISPLAY:-}" ]; then
 fi
 export LD_LIBRARY_PATH=$OUT${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
 [ -n "${USBTOKEN_IMAGE:-}" ] && [ "$USBTOKEN_IMAGE" != none ] && export USBTOKEN_IMAGE=$(realpath ${USBTOKEN_IMAGE//:/ } | paste -sd:)
-exec mono stubs/UsbToken/bin/Debug/net48/UsbToken.exe 001_RENBELIXUIWinFormsApp/bin/Debug/net48/RENBELIX.UI.WinFormsApp.exe "$@"
+exec mono stubs/UsbToken/bin/Debug/net48/UsbToken.exe RENBELIX.UI.WinFormsApp/bin/Debug/net48/RENBELIX.UI.WinFormsApp.exe "$@"
