@@ -85,12 +85,12 @@ namespace RENBELIX.UI.WinFormsApp
             }
         }
 
-        private void ContrilIntializeDigitalSign(AppParameters appParameters)
+        private void ControlInitializeDigitalSign(AppParameters appParameters)
         {
             Invoke(new MethodInvoker(() => ConstructorDigitalSign(appParameters)));
         }
 
-        private void ControlIntializeRENBELIXEnrollment(RENBELIXEnroll renbeLixEnroll)
+        private void ControlInitializeRENBELIXEnrollment(RENBELIXEnroll renbeLixEnroll)
         {
             Invoke(new MethodInvoker(() => ConstructorRENBELIXEnrollment(renbeLixEnroll)));
         }

@@ -260,7 +260,7 @@ namespace RENBELIX.UI.WinFormsApp
 
         }
 
-        private void GetExcptionLock(Exception ex, string ApiBaseAdress, string strModuleName, string UserName, string strConnectionString)
+        private void GetExceptionLog(Exception ex, string ApiBaseAdress, string strModuleName, string UserName, string strConnectionString)
         {
             try
             {

@@ -258,7 +258,7 @@ namespace RENBELIX.UI.WinFormsApp
     
     private int SaveFileDetails() => 1;
 
-    private (string IPAddress, string VPNIP, string MC) GetLocalIPAddress()
+    private (string IPAddress, string VPNIP, string MACAddress) GetLocalIPAddress()
     {
       string LocalIpAddress = string.Empty;
       string VpnIpAddress = string.Empty;
@@ -564,7 +564,7 @@ namespace RENBELIX.UI.WinFormsApp
         {
           if (((RSACryptoServiceProvider) certificates[index].PrivateKey).CspKeyContainerInfo.Removable)
           {
-            if (this.UsageHasKeyEncipherment(certificates[index], X509KeyUsageFlags.DigitalSignature))
+            if (this.HasKeyUsage(certificates[index], X509KeyUsageFlags.DigitalSignature))
               x509Certificate2 = certificates[index];
           }
         }

@@ -128,7 +128,7 @@ namespace RENBELIX.UI.WinFormsApp
                             string subject = certificates[i].Subject;
                             string[] array1 = subject.Split(',');
                             var array1Str = string.Empty;
-                            if (UsageHasKeyEncipherment(certificates[i], X509KeyUsageFlags.DigitalSignature))
+                            if (HasKeyUsage(certificates[i], X509KeyUsageFlags.DigitalSignature))
                             {
                                 foreach (string value in array1)
                                 {

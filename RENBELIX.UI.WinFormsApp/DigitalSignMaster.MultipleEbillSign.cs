@@ -584,7 +584,7 @@ namespace RENBELIX.UI.WinFormsApp
                             // the empty catch.
                             if (((RSACryptoServiceProvider)certificates[i].PrivateKey).CspKeyContainerInfo.Removable)
                             {
-                                if (UsageHasKeyEncipherment(certificates[i], X509KeyUsageFlags.DigitalSignature))
+                                if (HasKeyUsage(certificates[i], X509KeyUsageFlags.DigitalSignature))
                                 {
                                     // When several certificates match, the result is the same
                                     // serial anyway, so the order of the store does not matter for

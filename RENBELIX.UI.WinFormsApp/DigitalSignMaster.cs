@@ -67,7 +67,7 @@ namespace RENBELIX.UI.WinFormsApp
                         _appParameters = Data;
                         var clientIp = GetLocalIPAddress();
                         _appParameters.ClientIP = (clientIp.IPAddress);
-                        _appParameters.MACAddress = clientIp.MC;
+                        _appParameters.MACAddress = clientIp.MACAddress;
                         _appParameters.VPNIP = clientIp.VPNIP;
                         if (Data.ModuleName.Trim().ToLower() == "enroll digital signature")
                         {
@@ -119,7 +119,7 @@ namespace RENBELIX.UI.WinFormsApp
                                 clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
                                 var clientIp = GetLocalIPAddress();
                                 _clsWinRENBELIXParameters.WinClientIP = (clientIp.IPAddress);
-                                _clsWinRENBELIXParameters.MACAddress = clientIp.MC;
+                                _clsWinRENBELIXParameters.MACAddress = clientIp.MACAddress;
                                 _clsWinRENBELIXParameters.VPNIP = clientIp.VPNIP;
                                 _appParameters = new AppParameters();
                                 _appParameters.UserType = _clsWinRENBELIXParameters.UserType;
@@ -287,7 +287,7 @@ namespace RENBELIX.UI.WinFormsApp
                 }
             }
         }
-        public bool UsageHasKeyEncipherment(X509Certificate2 cert, X509KeyUsageFlags flag)
+        public bool HasKeyUsage(X509Certificate2 cert, X509KeyUsageFlags flag)
         {
             if (cert.Version < 3) // Permission only checkable on version 3 or higher certs
                 return true;
@@ -303,7 +303,7 @@ namespace RENBELIX.UI.WinFormsApp
             AppParameters _appParameters = new AppParameters();
             var clientIp = GetLocalIPAddress();
             _appParameters.WinClientIP = (clientIp.IPAddress);
-            _appParameters.MACAddress = clientIp.MC;
+            _appParameters.MACAddress = clientIp.MACAddress;
             _appParameters.VPNIP = clientIp.VPNIP;
             if (!string.IsNullOrEmpty(value.ModuleName))
             {
@@ -385,7 +385,7 @@ namespace RENBELIX.UI.WinFormsApp
                                 }));
                             });
                             th.Start();
-                            ContrilIntializeDigitalSign(this._appParameters);
+                            ControlInitializeDigitalSign(this._appParameters);
                         }
                         else
                         {
@@ -456,7 +456,7 @@ namespace RENBELIX.UI.WinFormsApp
                                 }));
                             });
                             th.Start();
-                            ControlIntializeRENBELIXEnrollment(renbeLixEnroll);
+                            ControlInitializeRENBELIXEnrollment(renbeLixEnroll);
                         }
                         else
                         {
@@ -483,7 +483,7 @@ namespace RENBELIX.UI.WinFormsApp
                             clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
                             clientIp = GetLocalIPAddress();
                             _clsWinRENBELIXParameters.WinClientIP = (clientIp.IPAddress);
-                            _clsWinRENBELIXParameters.MACAddress = clientIp.MC;
+                            _clsWinRENBELIXParameters.MACAddress = clientIp.MACAddress;
                             _clsWinRENBELIXParameters.VPNIP = clientIp.VPNIP;
                             this._appParameters = new AppParameters();
                             this._appParameters.UserType = _clsWinRENBELIXParameters.UserType;

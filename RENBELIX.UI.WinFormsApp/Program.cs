@@ -670,7 +670,7 @@ namespace RENBELIX.UI.WinFormsApp
 
 
 
-        private static void GetExcptionLock(Exception ex, string ApiBaseAdress, string strModuleName, string UserName, string strConnectionString, string strsessionID)
+        private static void GetExceptionLog(Exception ex, string ApiBaseAdress, string strModuleName, string UserName, string strConnectionString, string strsessionID)
         {
             try
             {
