@@ -25,8 +25,6 @@ namespace RENBELIX.UI.WinFormsApp
         private void BtnDigitalSign_Click(object sender, EventArgs e)
         {
 
-            ApiValueObserable<AppParameters> _startupAppParameters = this._startupAppParameters;
-
             string strPreMessage = string.Empty;
             string strMessage = string.Empty;
             Label lblProcessing = FindControlRecursive(tabDigitalFileInfo, "lblProcessing2") as Label;
@@ -35,8 +33,7 @@ namespace RENBELIX.UI.WinFormsApp
             {
                 if (ValidateUtility())
                 {
-                    Control _ctrltxtSrNo = FindControlRecursive(tabDigitalFileInfo, "txtSrNo");
-                    TextBox txtSrNo = _ctrltxtSrNo as TextBox;
+                    TextBox txtSrNo = FindControlRecursive(tabDigitalFileInfo, "txtSrNo") as TextBox;
                     if (txtSrNo != null)
                     {
                         if (string.IsNullOrEmpty(txtSrNo.Text))
@@ -45,8 +42,7 @@ namespace RENBELIX.UI.WinFormsApp
                             return;
                         } 
                     }
-                    Control _ctrltxtOwnerName = FindControlRecursive(tabDigitalFileInfo, "txtRENBELIXOwnerName");
-                    TextBox txtOwnerName = _ctrltxtOwnerName as TextBox;
+                    TextBox txtOwnerName = FindControlRecursive(tabDigitalFileInfo, "txtRENBELIXOwnerName") as TextBox;
                     if (txtOwnerName != null)
                     {
                         if (string.IsNullOrEmpty(txtOwnerName.Text))
@@ -57,8 +53,7 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                     if(_appParameters.BatchNumber != "" && _appParameters.BatchNumber != null)
                     {
-                        Control _txtBatchNO = FindControlRecursive(tabDigitalFileInfo, "txtBatchNo");
-                        TextBox txtBatchNO = _txtBatchNO as TextBox;
+                        TextBox txtBatchNO = FindControlRecursive(tabDigitalFileInfo, "txtBatchNo") as TextBox;
                         if (txtBatchNO != null)
                         {
                             if (string.IsNullOrEmpty(txtBatchNO.Text))
@@ -71,8 +66,8 @@ namespace RENBELIX.UI.WinFormsApp
                     lblProcessing.Text = "Please wait.......";
                     lblProcessing.Visible = true;  
                     var certificate = new X509Certificate2();
-                    string errorMsg;
-                    strPreMessage = GetCertificateDetailsRunTime(_appParameters.CertSerialNumber, out errorMsg);
+                    string insertedRENBELIXSerialNumber;
+                    strPreMessage = GetCertificateDetailsRunTime(_appParameters.CertSerialNumber, out insertedRENBELIXSerialNumber);
                     if (strPreMessage != string.Empty && strPreMessage != "" && !(strPreMessage.Contains("Error")))
                     {
                         if (_appParameters.CertSerialNumber.Trim() == strPreMessage)
@@ -89,7 +84,7 @@ namespace RENBELIX.UI.WinFormsApp
                                         if (pinResult.Item1)
                                         {
                                             btnDigitalSign.Enabled = false;
-                                            byte[] myarray = null;
+                                            byte[] xmlBytes = null;
                                             string content = string.Empty;
                                             string fileData = string.Empty;
                                             HttpClient httpClient = new HttpClient();
@@ -109,7 +104,7 @@ namespace RENBELIX.UI.WinFormsApp
 
                                             string _signedPdfFolder = string.Empty;
 
-                                            string _speicalSantion = string.Empty;
+                                            string _specialSanction = string.Empty;
 
                                             int BatchID = 0;
                                             int StatusID = 0;
@@ -191,7 +186,7 @@ namespace RENBELIX.UI.WinFormsApp
                                             {
                                                 try
                                                 {
-                                                    string GetSignedXMLData = string.Empty;
+                                                    string GetSignedXMLApi = string.Empty;
                                                     JavaScriptSerializer js = new JavaScriptSerializer();
                                                     js.MaxJsonLength = 999999999;
 
@@ -199,22 +194,22 @@ namespace RENBELIX.UI.WinFormsApp
                                                     {
                                                         if (_appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].GetbytexmlApi.ToString().Contains("TSASign"))
                                                         {
-                                                            GetSignedXMLData = "https://portal.example/RenbelixWinApi/api/TSASign/GetXMLbyte";
+                                                            GetSignedXMLApi = "https://portal.example/RenbelixWinApi/api/TSASign/GetXMLbyte";
                                                         }
                                                         else
                                                         {
-                                                            GetSignedXMLData = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].GetbytexmlApi.ToString();
+                                                            GetSignedXMLApi = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].GetbytexmlApi.ToString();
                                                         }
                                                     }
                                                     else
                                                     {
                                                         if (_appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].InternalApiBaseAdd.ToString().Contains("TSASign"))
                                                         {
-                                                            GetSignedXMLData = "https://portal.example/RenbelixWinApi/api/TSASign/GetXMLbyte";
+                                                            GetSignedXMLApi = "https://portal.example/RenbelixWinApi/api/TSASign/GetXMLbyte";
                                                         }
                                                         else
                                                         {
-                                                            GetSignedXMLData = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].InternalApiBaseAdd.ToString();
+                                                            GetSignedXMLApi = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].InternalApiBaseAdd.ToString();
                                                         }
                                                     }
 
@@ -226,26 +221,25 @@ namespace RENBELIX.UI.WinFormsApp
                                                     };
                                                     string inputJson = js.Serialize(values);
                                                     HttpContent inputContent = new StringContent(inputJson, Encoding.UTF8, "application/json");
-                                                    HttpResponseMessage response1 = httpClient.PostAsync(GetSignedXMLData, inputContent).Result;
+                                                    HttpResponseMessage xmlResponse = httpClient.PostAsync(GetSignedXMLApi, inputContent).Result;
 
-                                                    if (response1.IsSuccessStatusCode)
+                                                    if (xmlResponse.IsSuccessStatusCode)
                                                     {
-                                                        string responseStringSigned = response1.Content.ReadAsStringAsync().Result;
+                                                        string responseStringSigned = xmlResponse.Content.ReadAsStringAsync().Result;
 
                                                         RENBELIXUtility.GetXMLbyteData GetSignedXML = JsonConvert.DeserializeObject<RENBELIXUtility.GetXMLbyteData>(responseStringSigned);
-                                                        JavaScriptSerializer jsonData = new JavaScriptSerializer();
                                                         js.MaxJsonLength = 999999999;
 
-                                                        myarray = Convert.FromBase64String(GetSignedXML.base64XMLbyte);
-                                                        string strDatasigned = Encoding.UTF8.GetString(myarray);
+                                                        xmlBytes = Convert.FromBase64String(GetSignedXML.base64XMLbyte);
+                                                        string strDatasigned = Encoding.UTF8.GetString(xmlBytes);
                                                         if (strDatasigned != string.Empty && strDatasigned.Length > 0)
                                                         {
-                                                            XmlDocument tmpxmldata = new XmlDocument();
-                                                            tmpxmldata.LoadXml(strDatasigned);
-                                                            if (CustomClass.IsHashVerify(tmpxmldata, _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].Hash5))
+                                                            XmlDocument xmlDoc = new XmlDocument();
+                                                            xmlDoc.LoadXml(strDatasigned);
+                                                            if (CustomClass.IsHashVerify(xmlDoc, _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].Hash5))
                                                             {
-                                                                string StrXMLSignNodess = SHAEncrypt.CommonXMLSignedFile(certificate, strDatasigned);
-                                                                content = Convert.ToBase64String(Encoding.UTF8.GetBytes(StrXMLSignNodess));
+                                                                string strSignedXml = SHAEncrypt.CommonXMLSignedFile(certificate, strDatasigned);
+                                                                content = Convert.ToBase64String(Encoding.UTF8.GetBytes(strSignedXml));
 
                                                             }
                                                             else
@@ -288,19 +282,19 @@ namespace RENBELIX.UI.WinFormsApp
                                                     };
                                                     string inputJson = js.Serialize(values);
                                                     HttpContent inputContent = new StringContent(inputJson, Encoding.UTF8, "application/json");
-                                                    HttpResponseMessage response1 = httpClient.PostAsync(GetXMLForSignApi, inputContent).Result;
-                                                    if (response1.IsSuccessStatusCode)
+                                                    HttpResponseMessage xmlResponse = httpClient.PostAsync(GetXMLForSignApi, inputContent).Result;
+                                                    if (xmlResponse.IsSuccessStatusCode)
                                                     {
-                                                        string responseString = response1.Content.ReadAsStringAsync().Result;
+                                                        string responseString = xmlResponse.Content.ReadAsStringAsync().Result;
 
                                                         RENBELIXUtility.GetSignXMLbyteData GetSignedXMLData = JsonConvert.DeserializeObject<RENBELIXUtility.GetSignXMLbyteData>(responseString);
-                                                        myarray = Convert.FromBase64String(GetSignedXMLData.base64XMLbyte);
-                                                        string strDatasigned = Encoding.UTF8.GetString(myarray);
+                                                        xmlBytes = Convert.FromBase64String(GetSignedXMLData.base64XMLbyte);
+                                                        string strDatasigned = Encoding.UTF8.GetString(xmlBytes);
                                                         if (strDatasigned != string.Empty && strDatasigned.Length > 0)
                                                         {
-                                                            XmlDocument tmpxmldata = new XmlDocument();
-                                                            tmpxmldata.LoadXml(strDatasigned);
-                                                            if (CustomClass.IsSignHashVerify(tmpxmldata, _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].Hash5))
+                                                            XmlDocument xmlDoc = new XmlDocument();
+                                                            xmlDoc.LoadXml(strDatasigned);
+                                                            if (CustomClass.IsSignHashVerify(xmlDoc, _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].Hash5))
                                                             {
                                                                 string strSignData = GetSignData(certificate, strDatasigned);
                                                                 content = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(strSignData));
@@ -372,19 +366,19 @@ namespace RENBELIX.UI.WinFormsApp
                                             }
                                             if (_appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].strSanctiontype != "" && _appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].strSanctiontype != null)
                                             {
-                                                _speicalSantion = _appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].strSanctiontype;
+                                                _specialSanction = _appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].strSanctiontype;
                                             }
 
                                             if (_appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].RenbelixSignedDistinationFolder != "" && _appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].RenbelixSignedDistinationFolder != null && _appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].RenbelixSignedDestinationFileName != "" && _appParameters.renbelixBatchData.RenbelixBatchDisplaydata[0].RenbelixSignedDestinationFileName != null)
                                             {
-                                                if (myarray == null)
+                                                if (xmlBytes == null)
                                                 {
                                                     MessageBox.Show("RENBELIX file for digital signature not available", "warning!", MessageBoxButtons.OK);
 
                                                     this.Close();
                                                     return;
                                                 }
-                                                if (myarray.Length == 0)
+                                                if (xmlBytes.Length == 0)
                                                 {
                                                     MessageBox.Show("RENBELIX file for digital signature not available", "warning!", MessageBoxButtons.OK);
 
@@ -396,7 +390,7 @@ namespace RENBELIX.UI.WinFormsApp
                                             try
                                             {
                                                 string strFormData = string.Empty;
-                                                HttpContent content1;
+                                                HttpContent formContent;
                                                 HttpResponseMessage response;
 
                                                 try
@@ -430,7 +424,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                         procedureParam = _procedureParam,
                                                         strXmlSignNode = StrXmlSignNode,
                                                         RenbelixSignedDistinationFolder = _signedPdfFolder,
-                                                        strSanctiontype = _speicalSantion,
+                                                        strSanctiontype = _specialSanction,
                                                         RenbelixSignedDestinationFileName = _signedPdfName,
                                                         lstEmail = _appParameters.renbelixBatchData.lstEmail,
                                                         IsStatusID = _appParameters.renbelixBatchData.RenbelixBatchUserdetails[0].IsStatusID,
@@ -446,8 +440,8 @@ namespace RENBELIX.UI.WinFormsApp
                                                     MessageBox.Show(strErr, "Error", MessageBoxButtons.OK);
                                                     return;
                                                 }
-                                                content1 = new StringContent(strFormData, Encoding.UTF8, "application/json");
-                                                response = httpClient.PostAsync(_appParameters.OutputFilePath, content1).Result;
+                                                formContent = new StringContent(strFormData, Encoding.UTF8, "application/json");
+                                                response = httpClient.PostAsync(_appParameters.OutputFilePath, formContent).Result;
 
                                                 if (response.IsSuccessStatusCode)
                                                 {
@@ -457,8 +451,8 @@ namespace RENBELIX.UI.WinFormsApp
                                                     lblProcessing.Visible = true;
                                                     lblProcessing.Text = signatureApiResponse.ResponseStatus;
 
-                                                    string StrMessage = "Response Message :" + signatureApiResponse.ErrorCodes + signatureApiResponse.ResponseStatus;
-                                                    MessageBox.Show(StrMessage, "Caption", MessageBoxButtons.OK);
+                                                    string responseMessage = "Response Message :" + signatureApiResponse.ErrorCodes + signatureApiResponse.ResponseStatus;
+                                                    MessageBox.Show(responseMessage, "Caption", MessageBoxButtons.OK);
 
                                                     _appParameters = null;
                                                 }
@@ -503,9 +497,9 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                     else
                     {
-                        if (!string.IsNullOrEmpty(errorMsg))
+                        if (!string.IsNullOrEmpty(insertedRENBELIXSerialNumber))
                         {
-                            strMessage = "Inserted digital token device serial number :(" + errorMsg +
+                            strMessage = "Inserted digital token device serial number :(" + insertedRENBELIXSerialNumber +
                                              ") and enrolled serial number(" + _appParameters.CertSerialNumber + ") Is Mismatch,Please connect correct Digital Signature USB Device..!";
                             MessageBox.Show(strMessage, "Warning");
                             btnDigitalSign.Enabled = false;
@@ -539,7 +533,7 @@ namespace RENBELIX.UI.WinFormsApp
             byte[] exponent = null;
             byte[] modulus = null;
             byte[] Pkcs1 = null;
-            XmlElement myElem = null;
+            XmlElement signatureElement = null;
             string strXmlSignNode = string.Empty;
             if (useCertificate != null)
             {
@@ -585,20 +579,20 @@ namespace RENBELIX.UI.WinFormsApp
 
                     doc.DocumentElement?.AppendChild(doc.ImportNode(signedXml.GetXml(), true));
 
-                    myElem = signedXml.GetXml();
+                    signatureElement = signedXml.GetXml();
                     Pkcs1 = useCertificate.GetPublicKey();
 
                     var xDoc = doc.ToXDocument();
-                    string tmpxmldata = doc.LastChild.Name;
-                    tmpxmldata = "</" + tmpxmldata + ">";
+                    string closingTag = doc.LastChild.Name;
+                    closingTag = "</" + closingTag + ">";
                     string strData = SHAEncrypt.StringData(xDoc);
                     string xmlFirstString = "utf-16";
                     string xmlReplaceString = "utf-8";
                     strData = strData.Replace(xmlFirstString, xmlReplaceString);
 
-                    string tempSignedNode = myElem.OuterXml.ToString();
-                    tempSignedNode = strData.Replace(tmpxmldata, "");
-                    strXmlSignNode = tempSignedNode.Replace(xmlFirstString, "") + tmpxmldata;
+                    string tempSignedNode = signatureElement.OuterXml.ToString();
+                    tempSignedNode = strData.Replace(closingTag, "");
+                    strXmlSignNode = tempSignedNode.Replace(xmlFirstString, "") + closingTag;
                     #endregion
                 }
 
@@ -619,9 +613,8 @@ namespace RENBELIX.UI.WinFormsApp
                 RSAalg.ImportParameters(Key);
                 signedBytes = RSAalg.SignData(DataToSign, new SHA512CryptoServiceProvider());
             }
-            catch (CryptographicException e)
+            catch (CryptographicException)
             {
-                string strErrorMessage = e.Message;
                 return null;
             }
             return signedBytes;

@@ -89,7 +89,6 @@ namespace RENBELIX.UI.WinFormsApp
                     bool grpinit = false;
                     int rioCntr = 1; int lblCntr = 0;
 
-                    int renbelixActs = 0;
                     foreach (ClsInfo clsinfo in clsInfo)
                     {
                         if (grpinit == false)
@@ -117,10 +116,8 @@ namespace RENBELIX.UI.WinFormsApp
                             grpbox = grp;
                             panel = pnl;
                             grpinit = true;
-                            renbelixActs++;
                         }
 
-                        GroupBox grpbox1 = (GroupBox)grpbox;
                         Panel panel1 = (Panel)panel;
 
                         if (clsinfo.DisplayValue.Length > 30)
@@ -133,12 +130,11 @@ namespace RENBELIX.UI.WinFormsApp
                         if (rioCntr == 1)
                             y = (height * colct) + ((colct - 1) * height);
 
-                        int xPosLbl, yPosLbl;
+                        int xPosLbl;
                         int xPosTxt, yPosTxt;
                         int txtBxWdth = 0;
 
                         xPosLbl = x;
-                        yPosLbl = y;
 
                         if (clsinfo.DisplayValue.Length > 30)
                         {
@@ -343,7 +339,6 @@ namespace RENBELIX.UI.WinFormsApp
 
                     bool grpinit = false;
                     int rioCntr = 1; int lblCntr = 0;
-                    int renbelixActs = 0;
                     foreach (ClsInfo clsinfo in clsInfo)
                     {
                         if (grpinit == false)
@@ -371,10 +366,8 @@ namespace RENBELIX.UI.WinFormsApp
                             grpbox = grp;
                             panel = pnl;
                             grpinit = true;
-                            renbelixActs++;
                         }
 
-                        GroupBox grpbox1 = (GroupBox)grpbox;
                         Panel panel1 = (Panel)panel;
 
                         if (clsinfo.DisplayValue.Length > 30)
@@ -387,12 +380,11 @@ namespace RENBELIX.UI.WinFormsApp
                         if (rioCntr == 1)
                             y = (height * colct) + ((colct - 1) * height);
 
-                        int xPosLbl, yPosLbl;
+                        int xPosLbl;
                         int xPosTxt, yPosTxt;
                         int txtBxWdth = 0;
 
                         xPosLbl = x;
-                        yPosLbl = y;
 
                         if (clsinfo.DisplayValue.Length > 30)
                         {
