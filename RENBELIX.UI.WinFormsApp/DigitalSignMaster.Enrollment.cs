@@ -22,22 +22,19 @@ namespace RENBELIX.UI.WinFormsApp
 {
     public partial class DigitalSignMaster : Form, IObserver<AppParameters>
     {
-        private void SetIssuerDetails(X509Certificate2 certtificateData, TextBox txtOwnerOrganizationUnit,
+        private void SetIssuerDetails(X509Certificate2 certificateData, TextBox txtOwnerOrganizationUnit,
          TextBox txtCertificateIssuingCompany, TextBox txtOwnerOrganization, TextBox txtFromDate,
          TextBox txtToDate, TextBox txtCertificateIssuedTo, TextBox txtCertificateSerialNumber)
         {
-            string sKey = Convert.ToBase64String(certtificateData.GetPublicKey());
-            string publickeystr = certtificateData.GetPublicKeyString();
             // populate RENBELIX public key
 
-            objRenbelix.renbelixPublicKey = Convert.ToBase64String(certtificateData.GetPublicKey());
+            objRenbelix.renbelixPublicKey = Convert.ToBase64String(certificateData.GetPublicKey());
 
 
 
 
-            RSACryptoServiceProvider publicKeyData = (RSACryptoServiceProvider)certtificateData.PublicKey.Key;
+            RSACryptoServiceProvider publicKeyData = (RSACryptoServiceProvider)certificateData.PublicKey.Key;
             RSACryptoServiceProvider publicKey1 = new RSACryptoServiceProvider();
-            RSACryptoServiceProvider RSAKEY = (RSACryptoServiceProvider)certtificateData.PublicKey.Key;
             txtOwnerOrganizationUnit.Text = string.Empty;
             txtCertificateIssuingCompany.Text = string.Empty;
             txtOwnerOrganization.Text = string.Empty;
@@ -45,65 +42,65 @@ namespace RENBELIX.UI.WinFormsApp
             txtToDate.Text = string.Empty;
             txtCertificateIssuedTo.Text = string.Empty;
             txtCertificateSerialNumber.Text = string.Empty;
-            owner = certtificateData.Subject;
-            issuer = certtificateData.Issuer;
+            owner = certificateData.Subject;
+            issuer = certificateData.Issuer;
 
 
 
 
 
-            string[] array1Issuer = issuer.Split(',');
-            string[] array1Owner = owner.Split(',');
+            string[] issuerParts = issuer.Split(',');
+            string[] ownerParts = owner.Split(',');
 
-            txtFromDate.Text = certtificateData.NotBefore.ToString();
-            txtToDate.Text = certtificateData.NotAfter.ToString();
-            txtCertificateSerialNumber.Text = certtificateData.SerialNumber.ToString();
-
-
+            txtFromDate.Text = certificateData.NotBefore.ToString();
+            txtToDate.Text = certificateData.NotAfter.ToString();
+            txtCertificateSerialNumber.Text = certificateData.SerialNumber.ToString();
 
 
 
-            foreach (string value in array1Owner)
+
+
+            foreach (string value in ownerParts)
             {
-                string[] array2Owner = value.Split('=');
-                string[] array3Owner = value.Split('-');
-                if (array3Owner.Length > 1 && (array3Owner[0].ToString().Trim().ToLower() == "cid" || array3Owner[0].ToString().Trim().ToLower() == "ecid"))
+                string[] ownerNameValue = value.Split('=');
+                string[] ownerDashParts = value.Split('-');
+                if (ownerDashParts.Length > 1 && (ownerDashParts[0].ToString().Trim().ToLower() == "cid" || ownerDashParts[0].ToString().Trim().ToLower() == "ecid"))
                 {
                     if (txtOwnerOrganizationUnit.Text != string.Empty)
-                        txtOwnerOrganizationUnit.Text = txtOwnerOrganizationUnit.Text + "," + array3Owner[0].ToString() + " - " + array3Owner[1].ToString();
+                        txtOwnerOrganizationUnit.Text = txtOwnerOrganizationUnit.Text + "," + ownerDashParts[0].ToString() + " - " + ownerDashParts[1].ToString();
                     else
-                        txtOwnerOrganizationUnit.Text = array3Owner[0].ToString() + ", " + array3Owner[1].ToString();
+                        txtOwnerOrganizationUnit.Text = ownerDashParts[0].ToString() + ", " + ownerDashParts[1].ToString();
                 }
                 else
                 {
-                    if (array2Owner[0].ToUpper().Trim().ToLower() == "cn")
+                    if (ownerNameValue[0].ToUpper().Trim().ToLower() == "cn")
                     {
-                        txtCertificateIssuedTo.Text = array2Owner[1].ToString();
+                        txtCertificateIssuedTo.Text = ownerNameValue[1].ToString();
                     }
-                    else if (array2Owner[0].Trim().ToUpper() == "O")
+                    else if (ownerNameValue[0].Trim().ToUpper() == "O")
                     {
-                        txtOwnerOrganization.Text = array2Owner[1].ToString();
+                        txtOwnerOrganization.Text = ownerNameValue[1].ToString();
                     }
-                    else if (array2Owner[0].Trim().ToUpper() == "OU")
+                    else if (ownerNameValue[0].Trim().ToUpper() == "OU")
                     {
                         if (txtOwnerOrganizationUnit.Text != string.Empty)
                         {
-                            txtOwnerOrganizationUnit.Text = txtOwnerOrganizationUnit.Text + " - " + array2Owner[1].ToString();
+                            txtOwnerOrganizationUnit.Text = txtOwnerOrganizationUnit.Text + " - " + ownerNameValue[1].ToString();
                         }
                         else
                         {
-                            txtOwnerOrganizationUnit.Text = array2Owner[1].ToString();
+                            txtOwnerOrganizationUnit.Text = ownerNameValue[1].ToString();
                         }
                     }
                 }
             }
-            foreach (string value in array1Issuer)
+            foreach (string value in issuerParts)
             {
-                string[] array2Issuer = value.Split('=');
+                string[] issuerNameValue = value.Split('=');
 
-                if (array2Issuer[0].Trim().ToUpper() == "O")
+                if (issuerNameValue[0].Trim().ToUpper() == "O")
                 {
-                    txtCertificateIssuingCompany.Text = array2Issuer[1].ToString();
+                    txtCertificateIssuingCompany.Text = issuerNameValue[1].ToString();
                     break;
                 }
             }
@@ -126,28 +123,28 @@ namespace RENBELIX.UI.WinFormsApp
                         if (((RSACryptoServiceProvider)certificates[i].PrivateKey).CspKeyContainerInfo.Removable)
                         {
                             string subject = certificates[i].Subject;
-                            string[] array1 = subject.Split(',');
-                            var array1Str = string.Empty;
+                            string[] subjectParts = subject.Split(',');
+                            var itemText = string.Empty;
                             if (HasKeyUsage(certificates[i], X509KeyUsageFlags.DigitalSignature))
                             {
-                                foreach (string value in array1)
+                                foreach (string value in subjectParts)
                                 {
-                                    string[] array2 = value.Split('=');
-                                    if (array2[0].Trim().ToLower() == "cn")
+                                    string[] nameValue = value.Split('=');
+                                    if (nameValue[0].Trim().ToLower() == "cn")
                                     {
-                                        array1Str = array2[1].ToString() + " [ " + certificates[i].SerialNumber+ " ]";
+                                        itemText = nameValue[1].ToString() + " [ " + certificates[i].SerialNumber+ " ]";
                                         objItem.ID = i;
-                                        objItem.Text = array1Str;
+                                        objItem.Text = itemText;
                                     }
-                                    else if (array2[0].Trim().ToLower() == "cid" || array2[0].Trim().ToLower() == "ecid")
+                                    else if (nameValue[0].Trim().ToLower() == "cid" || nameValue[0].Trim().ToLower() == "ecid")
                                     {
-                                        array1Str = array1Str + " - " + array2[1].ToString();
+                                        itemText = itemText + " - " + nameValue[1].ToString();
                                         objItem.ID = i;
-                                        objItem.Text = array1Str;
+                                        objItem.Text = itemText;
                                     }
                                 }
                                 objItem.ID = i;
-                                objItem.Text = array1Str;
+                                objItem.Text = itemText;
                                 cmbBox.Items.Add(objItem.Text);
                             }
                         }
@@ -226,9 +223,9 @@ namespace RENBELIX.UI.WinFormsApp
                 try
                 {
                     //Get the user name
-                    Control cmbCtrl = FindControlRecursive(tabDigitalFileInfo, "txtCertificateIssuedTo");
+                    Control ctrlCertificateIssuedTo = FindControlRecursive(tabDigitalFileInfo, "txtCertificateIssuedTo");
 
-                    TextBox txtCertificateIssuedTo = cmbCtrl as TextBox;
+                    TextBox txtCertificateIssuedTo = ctrlCertificateIssuedTo as TextBox;
                     byte[] signedHash = null;
                     XmlDocument xmlPurpose = new XmlDocument();
 
@@ -245,20 +242,20 @@ namespace RENBELIX.UI.WinFormsApp
                             if (validUtility)
                             {
                                 Control ctrlFromDate = FindControlRecursive(tabDigitalFileInfo, "txtFromDate");
-                                TextBox textTMLFrom = ctrlFromDate as TextBox;
-                                if (textTMLFrom != null)
+                                TextBox txtFromDate = ctrlFromDate as TextBox;
+                                if (txtFromDate != null)
                                 {
-                                    if (string.IsNullOrEmpty(textTMLFrom.Text))
+                                    if (string.IsNullOrEmpty(txtFromDate.Text))
                                     {
                                         MessageBox.Show("Certificate Valid From Required.");
                                         return;
                                     }
                                 }
                                 Control ctrlToDate = FindControlRecursive(tabDigitalFileInfo, "txtToDate");
-                                TextBox textTMLTo = ctrlToDate as TextBox;
-                                if (textTMLTo != null)
+                                TextBox txtToDate = ctrlToDate as TextBox;
+                                if (txtToDate != null)
                                 {
-                                    if (string.IsNullOrEmpty(textTMLTo.Text))
+                                    if (string.IsNullOrEmpty(txtToDate.Text))
                                     {
                                         MessageBox.Show("Certificate Valid Upto Required.");
                                         return;
@@ -323,17 +320,12 @@ namespace RENBELIX.UI.WinFormsApp
 
                                 var objXstore = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                                 objXstore.Open(OpenFlags.OpenExistingOnly);
-                                var objcolections = objXstore.Certificates;
-                                X509Certificate2 certtificateData = new X509Certificate2();
-                                X509Certificate2 scerttificateData = new X509Certificate2();
-                                X509Certificate2 useSelectedCertificate = this.useSelectedCertificate;
-                                certtificateData = useSelectedCertificate;
+                                X509Certificate2 certificateData = new X509Certificate2();
+                                certificateData = useSelectedCertificate;
 
 
 
 
-                                string snormalize_X509_NAME_get_text_by_NID = certtificateData.Subject;
-                                List<X509KeyUsageExtension> Usages = certtificateData.Extensions.OfType<X509KeyUsageExtension>().ToList();
                                 CspParameters cspRsaProvider = null;
                                 bool isexception = false;
                                 byte[] Exponent = null;
@@ -345,7 +337,7 @@ namespace RENBELIX.UI.WinFormsApp
 
                                     try
                                     {
-                                        cspRsaProvider = new CspParameters(1, ((RSACryptoServiceProvider)certtificateData.PrivateKey).CspKeyContainerInfo.ProviderName);
+                                        cspRsaProvider = new CspParameters(1, ((RSACryptoServiceProvider)certificateData.PrivateKey).CspKeyContainerInfo.ProviderName);
 
                                     }
                                     catch
@@ -359,10 +351,10 @@ namespace RENBELIX.UI.WinFormsApp
                                         cspRsaProvider.KeyNumber = (int)KeyNumber.Exchange;
 
 
-                                        var macAdress = GetLocalIPAddress();
-                                        _appParameters.MACAddress = macAdress.Item3;
-                                        _appParameters.ClientIP = macAdress.Item1;
-                                        _appParameters.VPNIP = macAdress.Item2;
+                                        var localAddresses = GetLocalIPAddress();
+                                        _appParameters.MACAddress = localAddresses.Item3;
+                                        _appParameters.ClientIP = localAddresses.Item1;
+                                        _appParameters.VPNIP = localAddresses.Item2;
 
 
 
@@ -386,28 +378,28 @@ namespace RENBELIX.UI.WinFormsApp
                                         sb.AppendLine("#");
                                         sb.AppendLine("VPNIP" + " ^ " + _appParameters.VPNIP);
                                         sb.AppendLine("#");
-                                        sb.AppendLine("ValidFrom" + " ^ " + textTMLFrom.Text);
+                                        sb.AppendLine("ValidFrom" + " ^ " + txtFromDate.Text);
                                         sb.AppendLine("#");
-                                        sb.AppendLine("ValidTo" + " ^ " + textTMLTo.Text);
+                                        sb.AppendLine("ValidTo" + " ^ " + txtToDate.Text);
                                         sb.AppendLine("#");
-                                        sb.AppendLine("PublicKey" + " ^ " + Convert.ToBase64String(certtificateData.GetPublicKey()));
+                                        sb.AppendLine("PublicKey" + " ^ " + Convert.ToBase64String(certificateData.GetPublicKey()));
                                         sb.AppendLine("#");
 
                                         objRenbelix.StrUserInfo = sb.ToString();
-                                        string[] strarray = sb.ToString().Split('#');
+                                        string[] userInfoEntries = sb.ToString().Split('#');
                                         XElement Root = new XElement("Root");
                                         XElement UserInfo = new XElement("UserInfo");
-                                        string[] strNewArray = new string[strarray.Length - 1];
-                                        Array.Copy(strarray, 0, strNewArray, 0, strNewArray.Length);
+                                        string[] completeEntries = new string[userInfoEntries.Length - 1];
+                                        Array.Copy(userInfoEntries, 0, completeEntries, 0, completeEntries.Length);
 
-                                        foreach (string str in strNewArray)
+                                        foreach (string entry in completeEntries)
                                         {
-                                            if (str != string.Empty)
+                                            if (entry != string.Empty)
                                             {
-                                                string[] str1 = str.Split('^');
-                                                string elevalue = str1[0].ToString().Trim();
-                                                string elevalue1 = str1[1].ToString().Trim();
-                                                XElement UserInfoele = new XElement(elevalue, elevalue1);
+                                                string[] keyAndValue = entry.Split('^');
+                                                string elementName = keyAndValue[0].ToString().Trim();
+                                                string elementValue = keyAndValue[1].ToString().Trim();
+                                                XElement UserInfoele = new XElement(elementName, elementValue);
                                                 UserInfo.Add(UserInfoele);
                                             }
                                         }
@@ -417,15 +409,14 @@ namespace RENBELIX.UI.WinFormsApp
                                         XDocument xd = new XDocument();
                                         xd.Declaration = new XDeclaration("1.0", "utf-8", "yes");
                                         xd.Document.Add(Root);
-                                        var rsa = (RSACryptoServiceProvider)certtificateData.PrivateKey;
+                                        var rsa = (RSACryptoServiceProvider)certificateData.PrivateKey;
                                         RSAParameters parameters = rsa.ExportParameters(false);
                                         Exponent = parameters.Exponent;
                                         Modulus = parameters.Modulus;
-                                        XmlDocument xdcment = new XmlDocument();
-                                        XmlDocument xd1 = xd.ToXmlDocument();
+                                        XmlDocument userInfoDocument = xd.ToXmlDocument();
 
 
-                                        SignedXml signedXml = new SignedXml(xd1);
+                                        SignedXml signedXml = new SignedXml(userInfoDocument);
                                         signedXml.SigningKey = rsa;
                                         Reference reference = new Reference();
                                         reference.Uri = "";
@@ -433,25 +424,23 @@ namespace RENBELIX.UI.WinFormsApp
                                         reference.AddTransform(env);
                                         signedXml.AddReference(reference);
                                         signedXml.ComputeSignature();
-                                        XmlElement xmlDigitalSignature = signedXml.GetXml();
-                                        XmlNodeList nl = xmlDigitalSignature.GetElementsByTagName("Signature");
                                         outElement = signedXml.GetXml();
                                         objRenbelix.XmlSignature = outElement.OuterXml.ToString();
 
-                                        byte[] data3 = Encoding.ASCII.GetBytes(RENBELIX.Application.Encryption.SHAEncrypt.StringData(xd));
+                                        byte[] userInfoBytes = Encoding.ASCII.GetBytes(RENBELIX.Application.Encryption.SHAEncrypt.StringData(xd));
                                         try
                                         {
                                             using (SHA512 shA = SHA512.Create())
-                                                hash = shA.ComputeHash(data3);
+                                                hash = shA.ComputeHash(userInfoBytes);
                                             signedHash = rsa.SignHash(hash, CryptoConfig.MapNameToOID("SHA512"));
                                         }
                                         catch
                                         {
                                             using (SHA256 shA = SHA256.Create())
-                                                hash = shA.ComputeHash(data3);
+                                                hash = shA.ComputeHash(userInfoBytes);
                                             signedHash = rsa.SignHash(hash, CryptoConfig.MapNameToOID("SHA256"));
                                         }
-                                        objRenbelix.renbelixPublicKey = Convert.ToBase64String(certtificateData.GetPublicKey());
+                                        objRenbelix.renbelixPublicKey = Convert.ToBase64String(certificateData.GetPublicKey());
 
 
                                         if (signedHash == null)
@@ -487,8 +476,8 @@ namespace RENBELIX.UI.WinFormsApp
                                 if (!isexception)
                                 {
 
-                                    DateTime Fromdt = Convert.ToDateTime(textTMLFrom.Text);
-                                    DateTime todt = Convert.ToDateTime(textTMLTo.Text);
+                                    DateTime Fromdt = Convert.ToDateTime(txtFromDate.Text);
+                                    DateTime todt = Convert.ToDateTime(txtToDate.Text);
                                     lblProcessingError.Text = "Please wait.......";
                                     lblProcessingError.Visible = true;
                                     TextBox txt = new TextBox();
@@ -507,7 +496,7 @@ namespace RENBELIX.UI.WinFormsApp
                                         postDataUrl = _appParameters.BaseAddress;
                                     _appParameters.InputFilePath = _appParameters.BaseAddress;
 
-                                    DigitalSignatureEnroll objSenderStruc = new DigitalSignatureEnroll() { signedHash = objRenbelix.SignedHash, xmlDigitalSignature = outElement, userId = _appParameters.UserID, renbelixSerialNumber = txtCertificateSerialNumber.Text, subject = certtificateData.Subject.ToString(), renbelixAlgorithm = certtificateData.SignatureAlgorithm.FriendlyName.ToString(), renbelixPublicKey = objcertificate.renbelixPublicKey, renbelixFriendlyName = objcertificate.RenbelixFriendlyName, renbelixOwnerName = txtCertificateIssuedTo.Text, renbelixOwnerOrganization = objcertificate.RenbelixOwnerOrganization, renbelixOwnerOrganizationUnit = objcertificate.RenbelixOwnerOrganizationUnit, renbelixOwnerEmail = objcertificate.RenbelixOwnerEmail, renbelixOwnerLocality = objcertificate.RenbelixOwnerLocality, renbelixOwnerState = objcertificate.RenbelixOwnerState, renbelixOwnerCountry = objcertificate.RenbelixOwnerCountry, renbelixOwnerAddress = objcertificate.RenbelixOwnerAddress, renbelixOwnerDistingusihedName = owner, renbelixIssuerOrganization = objcertificate.RenbelixIssuerOrganization, renbelixIssuerOrganizationUnit = objcertificate.RenbelixIssuerOrganizationUnit, renbelixIssuerCommonName = objcertificate.RenbelixIssuerCommonName, renbelixIssuerEmail = objcertificate.RenbelixIssuerEmail, renbelixIssuerLocality = objcertificate.RenbelixIssuerLocality, renbelixIssuerState = objcertificate.RenbelixIssuerState, renbelixIssuerAddress = objcertificate.RenbelixIssuerAddress, username = _appParameters.UserName, renbelixIssuerDistingusihedName = issuer, renbelixValidFrom = Fromdt, renbelixValidUpto = todt, renbelixRegistrationValidFrom = Fromdt, renbelixRegistrationValidUpto = todt, enrolledBy = _appParameters.UserName, clientIP = _appParameters.ClientIP, fileId = objcertificate.FileId, mACAddress = _appParameters.MACAddress, vPNIP = _appParameters.VPNIP, purposeType = _appParameters.PurposeType, userClientIP = _appParameters.WinClientIP, validFromDate = Convert.ToDateTime(textTMLFrom.Text), validToDate = Convert.ToDateTime(textTMLTo.Text), sessionID = _appParameters.SessionId, strUserInfo = objcertificate.StrUserInfo, filePath = _appParameters.OutputFilePath, exponent = Exponent, modulus = Modulus, fileName = "", strSignature = outElement.OuterXml.ToString(), strPurposeXML = xmlPurpose.OuterXml.ToString(), Thumbprint=certtificateData.Thumbprint.ToString() };
+                                    DigitalSignatureEnroll objSenderStruc = new DigitalSignatureEnroll() { signedHash = objRenbelix.SignedHash, xmlDigitalSignature = outElement, userId = _appParameters.UserID, renbelixSerialNumber = txtCertificateSerialNumber.Text, subject = certificateData.Subject.ToString(), renbelixAlgorithm = certificateData.SignatureAlgorithm.FriendlyName.ToString(), renbelixPublicKey = objcertificate.renbelixPublicKey, renbelixFriendlyName = objcertificate.RenbelixFriendlyName, renbelixOwnerName = txtCertificateIssuedTo.Text, renbelixOwnerOrganization = objcertificate.RenbelixOwnerOrganization, renbelixOwnerOrganizationUnit = objcertificate.RenbelixOwnerOrganizationUnit, renbelixOwnerEmail = objcertificate.RenbelixOwnerEmail, renbelixOwnerLocality = objcertificate.RenbelixOwnerLocality, renbelixOwnerState = objcertificate.RenbelixOwnerState, renbelixOwnerCountry = objcertificate.RenbelixOwnerCountry, renbelixOwnerAddress = objcertificate.RenbelixOwnerAddress, renbelixOwnerDistingusihedName = owner, renbelixIssuerOrganization = objcertificate.RenbelixIssuerOrganization, renbelixIssuerOrganizationUnit = objcertificate.RenbelixIssuerOrganizationUnit, renbelixIssuerCommonName = objcertificate.RenbelixIssuerCommonName, renbelixIssuerEmail = objcertificate.RenbelixIssuerEmail, renbelixIssuerLocality = objcertificate.RenbelixIssuerLocality, renbelixIssuerState = objcertificate.RenbelixIssuerState, renbelixIssuerAddress = objcertificate.RenbelixIssuerAddress, username = _appParameters.UserName, renbelixIssuerDistingusihedName = issuer, renbelixValidFrom = Fromdt, renbelixValidUpto = todt, renbelixRegistrationValidFrom = Fromdt, renbelixRegistrationValidUpto = todt, enrolledBy = _appParameters.UserName, clientIP = _appParameters.ClientIP, fileId = objcertificate.FileId, mACAddress = _appParameters.MACAddress, vPNIP = _appParameters.VPNIP, purposeType = _appParameters.PurposeType, userClientIP = _appParameters.WinClientIP, validFromDate = Convert.ToDateTime(txtFromDate.Text), validToDate = Convert.ToDateTime(txtToDate.Text), sessionID = _appParameters.SessionId, strUserInfo = objcertificate.StrUserInfo, filePath = _appParameters.OutputFilePath, exponent = Exponent, modulus = Modulus, fileName = "", strSignature = outElement.OuterXml.ToString(), strPurposeXML = xmlPurpose.OuterXml.ToString(), Thumbprint=certificateData.Thumbprint.ToString() };
 
 
                                     try
@@ -519,13 +508,13 @@ namespace RENBELIX.UI.WinFormsApp
                                         try
                                         {
 
-                                            HttpResponseMessage response1 = client.PostAsync(_appParameters.InputFilePath, payload).Result;
+                                            HttpResponseMessage response = client.PostAsync(_appParameters.InputFilePath, payload).Result;
 
 
-                                            if (response1.IsSuccessStatusCode)
+                                            if (response.IsSuccessStatusCode)
                                             {
 
-                                                SignatureApiResponse RespObj = js.Deserialize<SignatureApiResponse>(response1.Content.ReadAsStringAsync().Result);
+                                                SignatureApiResponse RespObj = js.Deserialize<SignatureApiResponse>(response.Content.ReadAsStringAsync().Result);
                                                 try
                                                 {
                                                     if (RespObj.ResponseStatus != string.Empty)
@@ -610,9 +599,9 @@ namespace RENBELIX.UI.WinFormsApp
             foreach (clsPurpose objPurpose in objSelectedPurposes)
             {
                 int rowNumber = dgPurpose.Rows.Add();
-                DataGridViewRow data = dgPurpose.Rows[rowNumber];
-                data.Cells["ID"].Value = objPurpose.Value.ToString();
-                data.Cells["Purpose"].Value = objPurpose.Text.ToString();
+                DataGridViewRow row = dgPurpose.Rows[rowNumber];
+                row.Cells["ID"].Value = objPurpose.Value.ToString();
+                row.Cells["Purpose"].Value = objPurpose.Text.ToString();
             }
         }
 
@@ -636,36 +625,36 @@ namespace RENBELIX.UI.WinFormsApp
             return null;
         }
 
-        private void SetUserDetails(AppParameters odata)
+        private void SetUserDetails(AppParameters appParameters)
         {
             if (InvokeRequired)
             {
-                Invoke(new MethodInvoker(() => SetUserDetails(odata)));
+                Invoke(new MethodInvoker(() => SetUserDetails(appParameters)));
                 return;
             }
             try
             {
-                if (odata != null)
+                if (appParameters != null)
                 {
                     try
                     {
-                        lblUserType.Text = odata.UserType;
+                        lblUserType.Text = appParameters.UserType;
                         lblUserType.ForeColor = Color.FromArgb(45, 62, 81);
                         lblUserType.Font = new Font("Times New roman", 10F, FontStyle.Bold);
-                        if (odata.FinancialYear.Length == 4)
-                            lblFY.Text = (Convert.ToInt32(odata.FinancialYear) - 1).ToString() + "-" + odata.FinancialYear;
+                        if (appParameters.FinancialYear.Length == 4)
+                            lblFY.Text = (Convert.ToInt32(appParameters.FinancialYear) - 1).ToString() + "-" + appParameters.FinancialYear;
                         else
-                            lblFY.Text = odata.FinancialYear;
+                            lblFY.Text = appParameters.FinancialYear;
                         lblFY.ForeColor = Color.FromArgb(45, 62, 81);
                         lblFY.Font = new Font("Times New roman", 10F, FontStyle.Bold);
-                        lblWelcome.Text = odata.UserFullName;
+                        lblWelcome.Text = appParameters.UserFullName;
                         lblWelcome.ForeColor = Color.FromArgb(45, 62, 81);
                         lblWelcome.Font = new Font("Times New roman", 10F, FontStyle.Bold);
                         label10.ForeColor = Color.FromArgb(45, 62, 81);
 
                         label10.ForeColor = Color.FromArgb(45, 62, 81);
                         label10.Font = new Font("Times New roman", 10F, FontStyle.Bold);
-                        lblLoginId.Text = odata.UserName;
+                        lblLoginId.Text = appParameters.UserName;
                         lblLoginId.ForeColor = Color.FromArgb(45, 62, 81);
                         lblLoginId.Font = new Font("Times New roman", 10F, FontStyle.Bold);
                         lblVersionNumber.Text = GetAssemblyVersion(
@@ -685,9 +674,9 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                 }
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                MessageBox.Show("User Details Binding issue : " + ex1.Message);
+                MessageBox.Show("User Details Binding issue : " + ex.Message);
             }
         }
     }

@@ -457,33 +457,31 @@ namespace RENBELIX.UI.WinFormsApp
                 {
                     string selectedCertificate = ((System.Windows.Forms.ComboBox)sender).SelectedItem as string;
                     string modifyDescription = selectedCertificate.Replace("[", ":");
-                    string modifyDescription1 = modifyDescription.Replace("]", "");
+                    string cleanedDescription = modifyDescription.Replace("]", "");
 
-                    string[] tokens = modifyDescription1.Split(':');
+                    string[] tokens = cleanedDescription.Split(':');
 
                     X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                     store.Open(OpenFlags.OpenExistingOnly);
-                    X509Certificate2Collection certs1 = store.Certificates;
+                    X509Certificate2Collection certificates = store.Certificates;
                     X509Certificate2 selectedCert = new X509Certificate2();
 
-                    for (int i = 0; i < certs1.Count; i++)
+                    for (int i = 0; i < certificates.Count; i++)
                     {
-                        selectedCert = certs1[i];
-
-                        string s = selectedCert.Subject;
+                        selectedCert = certificates[i];
 
                         #region Additional checks can be added into this code region to meet more user validations
 
                         var ext = selectedCert.Extensions.OfType<X509KeyUsageExtension>().ToList();
                         try
                         {
-                            if ((RSACryptoServiceProvider)certs1[i].PrivateKey != null)
+                            if ((RSACryptoServiceProvider)certificates[i].PrivateKey != null)
                             {
-                                if (certs1[i].HasPrivateKey)
+                                if (certificates[i].HasPrivateKey)
                                 {
                                     try
                                     {
-                                        if (((RSACryptoServiceProvider)certs1[i].PrivateKey).CspKeyContainerInfo.Removable)
+                                        if (((RSACryptoServiceProvider)certificates[i].PrivateKey).CspKeyContainerInfo.Removable)
                                         {
                                             if (string.Compare(selectedCert.SerialNumber.ToLower(), tokens[1].ToString().Trim().ToLower(),
                                                       StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -494,7 +492,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                 {
                                                     if (ext[j].KeyUsages.HasFlag(X509KeyUsageFlags.DigitalSignature))
                                                     {
-                                                        useSelectedCertificate = certs1[i];
+                                                        useSelectedCertificate = certificates[i];
                                                         j = ext.Count + 1;
                                                         bCertificateFound = true;
                                                         break;
