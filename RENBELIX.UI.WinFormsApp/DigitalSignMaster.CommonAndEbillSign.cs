@@ -23,7 +23,6 @@ namespace RENBELIX.UI.WinFormsApp
 
     private void btnAction_Click(object sender, EventArgs e)
     {
-      ApiValueObserable<AppParameters> d = this._startupAppParameters;
       string certDetails = string.Empty;
       string errorDetails = string.Empty;
       try
@@ -48,38 +47,34 @@ namespace RENBELIX.UI.WinFormsApp
               this.btnAction.Enabled = false;
               certificate = certTempData;
               HttpClient httpClient = new HttpClient();
-              byte[] numArray1 = (byte[]) null;
-              byte[] numArray2 = (byte[]) null;
-              byte[] fileBytes = (byte[]) null;
-              byte[] numArray3 = (byte[]) null;
-              string str1 = string.Empty;
-              string str2 = string.Empty;
-              string str3 = string.Empty;
+              byte[] exponent = null;
+              byte[] modulus = null;
+              byte[] pubKeyBytes = null;
+              byte[] signedHash = null;
+              string digitalSignature = string.Empty;
               this._appParameters.OutputFilePath = this._clsWinRENBELIXParameters.BaseAddress + "RENBELIXEnroll/ApplyCommonRENBELIX//";
-              string NameOfSignatories = string.Empty;
-              string DesignationOfSignatories = string.Empty;
               if (Path.GetExtension(this._clsWinRENBELIXParameters.FileName).Trim().ToLower() == ".pdf")
               {           
                 
-                ICommonRENBELIXData commonRenbelixData = (ICommonRENBELIXData) new SHAEncrypt();
+                ICommonRENBELIXData commonRenbelixData = new SHAEncrypt();
                 List<RENBELIXCommonData> pdfSignedData = commonRenbelixData.GetPDFSignedData(certificate, this._clsWinRENBELIXParameters);
 
                 foreach (RENBELIXCommonData renbelixCommonData in pdfSignedData)
                 {
-                  numArray3 = renbelixCommonData.signedHash;
-                  numArray1 = renbelixCommonData.exponent;
-                  numArray2 = renbelixCommonData.modulus;
-                  fileBytes = renbelixCommonData.pubKeyBytesData;
+                  signedHash = renbelixCommonData.signedHash;
+                  exponent = renbelixCommonData.exponent;
+                  modulus = renbelixCommonData.modulus;
+                  pubKeyBytes = renbelixCommonData.pubKeyBytesData;
                 }
 
-                this._clsWinRENBELIXParameters.SignedHash = numArray3;
-                this._clsWinRENBELIXParameters.Exponent = numArray1;
-                this._clsWinRENBELIXParameters.Modulus = numArray2;
+                this._clsWinRENBELIXParameters.SignedHash = signedHash;
+                this._clsWinRENBELIXParameters.Exponent = exponent;
+                this._clsWinRENBELIXParameters.Modulus = modulus;
                 CommonData commonData = new CommonData();
-                commonData.signedHash = numArray3;
-                commonData.exponent = numArray1;
-                commonData.modulus = numArray2;
-                commonData.strDigitalSignature = str1;
+                commonData.signedHash = signedHash;
+                commonData.exponent = exponent;
+                commonData.modulus = modulus;
+                commonData.strDigitalSignature = digitalSignature;
                 commonData.SessionID = this._clsWinRENBELIXParameters.SessionID;
                 commonData.ProcedureName = this._clsWinRENBELIXParameters.ProcedureName;
                 commonData.procedureParam = this._clsWinRENBELIXParameters.procedureParam;
@@ -95,13 +90,13 @@ namespace RENBELIX.UI.WinFormsApp
                 commonData.UserName = this._clsWinRENBELIXParameters.UserName;
                 commonData.ModuleName = this._clsWinRENBELIXParameters.ModuleName;
                 commonData.StatusID = this._clsWinRENBELIXParameters.StatusID;
-                commonData.FileBytes = fileBytes;
+                commonData.FileBytes = pubKeyBytes;
                 commonData.MachineName = Environment.MachineName;
                 commonData.WindowLoggedInUserName = Environment.UserName;
                 try
                 {
-                  string s = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Serialize((object) commonData);
-                  HttpContent content = (HttpContent) new StringContent(s, Encoding.UTF8, "application/json");
+                  string jsonRequest = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Serialize(commonData);
+                  HttpContent content = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
                   HttpResponseMessage result = httpClient.PostAsync(this._appParameters.OutputFilePath, content).Result;
                   if (result.IsSuccessStatusCode)
                   {
@@ -120,44 +115,44 @@ namespace RENBELIX.UI.WinFormsApp
                   }
                   else
                   {
-                    int num = (int) MessageBox.Show("Server not responding. Please try after some time : " + result.StatusCode.ToString(), "Warning", MessageBoxButtons.OK);
+                    MessageBox.Show("Server not responding. Please try after some time : " + result.StatusCode.ToString(), "Warning", MessageBoxButtons.OK);
                     this.Close();
                   }
 
-                  this._appParameters = (AppParameters) null;
+                  this._appParameters = null;
                 }
                 catch (Exception ex)
                 {
-                  this._appParameters = (AppParameters) null;
-                  int num = (int) MessageBox.Show("Server not responding. Please try after some time : " + ex.Message, "Warning", MessageBoxButtons.OK);
+                  this._appParameters = null;
+                  MessageBox.Show("Server not responding. Please try after some time : " + ex.Message, "Warning", MessageBoxButtons.OK);
                 }
               }
               else
               {
-                ICommonRENBELIXData commonRenbelixData = (ICommonRENBELIXData) new SHAEncrypt();
+                ICommonRENBELIXData commonRenbelixData = new SHAEncrypt();
                 List<RENBELIXCommonData> commonSignedData = commonRenbelixData.GetCommonSignedData(certificate, this._clsWinRENBELIXParameters);
                 (bool pin_Status, string pin_Message) = this.VerifyPin(certificate);
                 if (pin_Status)
                 {                  
                   foreach (RENBELIXCommonData renbelixCommonData in commonSignedData)
                   {
-                    numArray3 = renbelixCommonData.signedHash;
-                    numArray1 = renbelixCommonData.exponent;
-                    numArray2 = renbelixCommonData.modulus;
-                    fileBytes = renbelixCommonData.pubKeyBytesData;
-                    str1 = renbelixCommonData.strDigitalSignature;
+                    signedHash = renbelixCommonData.signedHash;
+                    exponent = renbelixCommonData.exponent;
+                    modulus = renbelixCommonData.modulus;
+                    pubKeyBytes = renbelixCommonData.pubKeyBytesData;
+                    digitalSignature = renbelixCommonData.strDigitalSignature;
                   }
 
-                  this._clsWinRENBELIXParameters.SignedHash = numArray3;
-                  this._clsWinRENBELIXParameters.Exponent = numArray1;
-                  this._clsWinRENBELIXParameters.Modulus = numArray2;
-                  this._clsWinRENBELIXParameters.PubKeyBytesData = fileBytes;
-                  this._clsWinRENBELIXParameters.strDigitalSignature = str1;
+                  this._clsWinRENBELIXParameters.SignedHash = signedHash;
+                  this._clsWinRENBELIXParameters.Exponent = exponent;
+                  this._clsWinRENBELIXParameters.Modulus = modulus;
+                  this._clsWinRENBELIXParameters.PubKeyBytesData = pubKeyBytes;
+                  this._clsWinRENBELIXParameters.strDigitalSignature = digitalSignature;
                   CommonData commonData = new CommonData();
-                  commonData.signedHash = numArray3;
-                  commonData.exponent = numArray1;
-                  commonData.modulus = numArray2;
-                  commonData.strDigitalSignature = str1;
+                  commonData.signedHash = signedHash;
+                  commonData.exponent = exponent;
+                  commonData.modulus = modulus;
+                  commonData.strDigitalSignature = digitalSignature;
                   commonData.SessionID = this._clsWinRENBELIXParameters.SessionID;
                   commonData.ProcedureName = this._clsWinRENBELIXParameters.ProcedureName;
                   commonData.procedureParam = this._clsWinRENBELIXParameters.procedureParam;
@@ -173,14 +168,14 @@ namespace RENBELIX.UI.WinFormsApp
                   commonData.UserName = this._clsWinRENBELIXParameters.UserName;
                   commonData.ModuleName = this._clsWinRENBELIXParameters.ModuleName;
                   commonData.StatusID = this._clsWinRENBELIXParameters.StatusID;
-                  commonData.FileBytes = fileBytes;
+                  commonData.FileBytes = pubKeyBytes;
                   commonData.MachineName = Environment.MachineName;
                   commonData.WindowLoggedInUserName = Environment.UserName;
 
                   try
                   {
-                    string s = new JavaScriptSerializer().Serialize((object) commonData);
-                    HttpContent content = (HttpContent) new StringContent(s, Encoding.UTF8, "application/json");
+                    string jsonRequest = new JavaScriptSerializer().Serialize(commonData);
+                    HttpContent content = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
                     HttpResponseMessage result = httpClient.PostAsync(this._appParameters.OutputFilePath, content).Result;
                     if (result.IsSuccessStatusCode)
                     {
@@ -200,15 +195,15 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                     else
                     {
-                      int num = (int)MessageBox.Show("Server not responding. Please try after some time : " + result.StatusCode.ToString(), "Warning", MessageBoxButtons.OK);
+                      MessageBox.Show("Server not responding. Please try after some time : " + result.StatusCode.ToString(), "Warning", MessageBoxButtons.OK);
                       this.Close();
                     }
-                    this._appParameters = (AppParameters)null;
+                    this._appParameters = null;
                   }
                   catch (Exception ex)
                   {
-                    this._appParameters = (AppParameters)null;
-                    int num = (int) MessageBox.Show("Server not responding. Please try after some time : " + ex.Message, "Warning", MessageBoxButtons.OK);
+                    this._appParameters = null;
+                    MessageBox.Show("Server not responding. Please try after some time : " + ex.Message, "Warning", MessageBoxButtons.OK);
                     this.Close();
                   }
                 }
@@ -227,29 +222,28 @@ namespace RENBELIX.UI.WinFormsApp
           if (!string.IsNullOrEmpty(insertedRENBELIXSerialNumber))
           {
             errorDetails = "Inserted digital token device serial number :(" + insertedRENBELIXSerialNumber + ") and enrolled serial number(" + this._clsWinRENBELIXParameters.RenbelixSerialNumber + ") Is Mismatch,Please connect correct Digital Signature USB Device..!";
-            int num = (int)MessageBox.Show(errorDetails, "Warning");
+            MessageBox.Show(errorDetails, "Warning");
             this.btnAction.Enabled = false;
           }
           else
           {
             errorDetails = "Error occurred during initialization of token device. Please contact to administrator..! " + certDetails;
-            int num = (int)MessageBox.Show(errorDetails, "Warning");
+            MessageBox.Show(errorDetails, "Warning");
             this.btnAction.Enabled = false;
           }
         }            
       }
       catch (Exception ex)
       {
-        this._appParameters = (AppParameters) null;
+        this._appParameters = null;
         if (ex.Message == "m_safeCertContext is an invalid handle.")
         {
-          string str = "Invalid RENBELIX Inserted. Serial Number(" + this._clsWinRENBELIXParameters.RenbelixSerialNumber + ") mismatch.";
-          int num = (int) MessageBox.Show(str, "Warning", MessageBoxButtons.OK);
+          MessageBox.Show("Invalid RENBELIX Inserted. Serial Number(" + this._clsWinRENBELIXParameters.RenbelixSerialNumber + ") mismatch.", "Warning", MessageBoxButtons.OK);
           this.Close();
         }
         else
         {
-          int num = (int) MessageBox.Show("Error occured. Please Try Again....", "Warning", MessageBoxButtons.OK);
+          MessageBox.Show("Error occured. Please Try Again....", "Warning", MessageBoxButtons.OK);
           this.Close();
         }
       }
@@ -277,13 +271,13 @@ namespace RENBELIX.UI.WinFormsApp
       {
         string mac = "";
 
-        foreach (var n in NetworkInterface.GetAllNetworkInterfaces())
+        foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
         {
-          if (n.OperationalStatus == OperationalStatus.Up && (!n.Description.Contains("Virtual") && !n.Description.Contains("Pseudo")))
+          if (networkInterface.OperationalStatus == OperationalStatus.Up && (!networkInterface.Description.Contains("Virtual") && !networkInterface.Description.Contains("Pseudo")))
           {
-            if (n.GetPhysicalAddress().ToString() != "")
+            if (networkInterface.GetPhysicalAddress().ToString() != "")
             {
-              mac = n.GetPhysicalAddress().ToString();
+              mac = networkInterface.GetPhysicalAddress().ToString();
             }
           }
         }
@@ -291,19 +285,19 @@ namespace RENBELIX.UI.WinFormsApp
         var MacIds = (from i in Enumerable.Range(0, mac.Length / 2) select mac.Substring(i * 2, 2)).ToList();
         MacAddresses = string.Join("-", MacIds);
 
-        bool flag = NetworkInterface.GetIsNetworkAvailable() && NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>) (ni => ni.Description.Contains("Cisco"))) != null && NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault<NetworkInterface>((Func<NetworkInterface, bool>) (ni => ni.Description.Contains("Cisco"))).OperationalStatus == OperationalStatus.Up;
+        bool isCiscoVpnUp = NetworkInterface.GetIsNetworkAvailable() && NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault<NetworkInterface>(ni => ni.Description.Contains("Cisco")) != null && NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault<NetworkInterface>(ni => ni.Description.Contains("Cisco")).OperationalStatus == OperationalStatus.Up;
         
-        if (flag)
+        if (isCiscoVpnUp)
         {
           foreach (IPAddress ip in NetworkInterface.GetAllNetworkInterfaces().First(ni => ni.Description.Contains("Cisco")).GetIPProperties().UnicastAddresses.Select(u => u.Address))
           {
             if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
               string[] LocalIps = LocalIpAddress.Split(',');
-              string vndIp = ((IEnumerable<string>) LocalIps).Where<string>((Func<string, bool>) (vnd => vnd == ip.ToString())).FirstOrDefault<string>();
-              if (!string.IsNullOrEmpty(vndIp))
+              string vpnIp = LocalIps.Where<string>(localIp => localIp == ip.ToString()).FirstOrDefault<string>();
+              if (!string.IsNullOrEmpty(vpnIp))
               {
-                LocalIpAddress = string.Join(",", LocalIps.Where(vnd => vnd != vndIp));
+                LocalIpAddress = string.Join(",", LocalIps.Where(localIp => localIp != vpnIp));
                 if (LocalIpAddress.StartsWith(","))
                   LocalIpAddress = LocalIpAddress.Substring(1);
                 VpnIpAddress = ip.ToString();
@@ -387,8 +381,8 @@ namespace RENBELIX.UI.WinFormsApp
                     jsonSerializer.MaxJsonLength = 999999999;
 
                     string internalAPIPDF = ebillSign.EbillUserDetails[0].InternalAPIPDF;
-                    string ebillJsonRequest = jsonSerializer.Serialize((object)ebillData);
-                    HttpContent content = (HttpContent)new StringContent(ebillJsonRequest, Encoding.UTF8, "application/json");
+                    string ebillJsonRequest = jsonSerializer.Serialize(ebillData);
+                    HttpContent content = new StringContent(ebillJsonRequest, Encoding.UTF8, "application/json");
 
                     HttpResponseMessage result = httpClient.PostAsync(internalAPIPDF, content).Result;
                     if (result.IsSuccessStatusCode)
@@ -408,8 +402,8 @@ namespace RENBELIX.UI.WinFormsApp
                         }
                         ebillData.ProcedureName = ebillSign.EbillUserDetails[0].ProcedureName;
                         ebillData.procedureParam = ebillSign.procedureParam;
-                        string str2 = serializer.Serialize((object)ebillData);
-                        HttpContent content2 = (HttpContent)new StringContent(str2, Encoding.UTF8, "application/json");
+                        string signedEbillJson = serializer.Serialize(ebillData);
+                        HttpContent content2 = new StringContent(signedEbillJson, Encoding.UTF8, "application/json");
                         HttpResponseMessage result2 = httpClient.PostAsync(ebillSign.EbillUserDetails[0].InternalApiBaseAdd, content2).Result;
                         if (result2.IsSuccessStatusCode)
                         {
@@ -433,11 +427,11 @@ namespace RENBELIX.UI.WinFormsApp
                     }
                     else
                       this.ShowMessage(this.lblProcessing3, "Server not responding. Please try after some time.");
-                    this._appParameters = (AppParameters)null;
+                    this._appParameters = null;
                   }
                   catch (Exception ex)
                   {
-                    this._appParameters = (AppParameters)null;
+                    this._appParameters = null;
                     MessageBox.Show("Server not responding. Please try after some time." + ex.Message.ToString(), "Caption", MessageBoxButtons.OK);
                   }
                 }
@@ -460,13 +454,13 @@ namespace RENBELIX.UI.WinFormsApp
             if (!string.IsNullOrEmpty(insertedRENBELIXSerialNumber))
             {
               errorDetails = "Inserted digital token device serial number :(" + insertedRENBELIXSerialNumber + ") and enrolled serial number(" + ebillSign.DisplayProperties[0].RENBELIXSerialNumber + ") Is Mismatch,Please connect correct Digital Signature USB Device..!";
-              int num = (int)MessageBox.Show(errorDetails, "Warning");
+              MessageBox.Show(errorDetails, "Warning");
               this.btnEbillSign.Enabled = false;
             }
             else
             {
               errorDetails = "Error occurred during initialization of token device. Please contact to administrator..! " + renbelixSerialNumber;
-              int num = (int)MessageBox.Show(errorDetails, "Warning");
+              MessageBox.Show(errorDetails, "Warning");
               this.btnEbillSign.Enabled = false;
             }
           }
@@ -483,53 +477,48 @@ namespace RENBELIX.UI.WinFormsApp
       var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
       return Convert.ToBase64String(plainTextBytes);
     }
-    private void SetIssuerDetails(X509Certificate2 certtificateData)
+    private void SetIssuerDetails(X509Certificate2 certificateData)
     {
       try
       {
         this.txtRENBELIXDetails.Text = string.Empty;
-        string base64String = Convert.ToBase64String(certtificateData.GetPublicKey());
-        string publicKeyString = certtificateData.GetPublicKeyString();
-        RSACryptoServiceProvider publicKey = (RSACryptoServiceProvider) certtificateData.PublicKey.Key;
+        RSACryptoServiceProvider publicKey = (RSACryptoServiceProvider) certificateData.PublicKey.Key;
         RSACryptoServiceProvider rsaCryptoServiceProvider = new RSACryptoServiceProvider();
-        RSACryptoServiceProvider key = (RSACryptoServiceProvider)certtificateData.PublicKey.Key;
-        byte[] rawData = certtificateData.RawData;
-        this.txtRENBELIXDetails.Text = "Name : " + certtificateData.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true) + Environment.NewLine + Environment.NewLine;
+        RSACryptoServiceProvider key = (RSACryptoServiceProvider)certificateData.PublicKey.Key;
+        this.txtRENBELIXDetails.Text = "Name : " + certificateData.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, true) + Environment.NewLine + Environment.NewLine;
         
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Subject : " + certtificateData.Subject + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Issuer : " + certtificateData.Issuer + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "SerialNumber : " + certtificateData.SerialNumber + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "From Date : " + certtificateData.NotBefore.ToString("yyyy-MM-dd hh:mm:ss tt") + "             To Date : " + certtificateData.NotAfter.ToString("yyyy-MM-dd hh:mm:ss tt") + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Thumbprint : " + certtificateData.Thumbprint + Environment.NewLine + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Version : " + certtificateData.Version.ToString() + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Public Key (XML) : " + certtificateData.PublicKey.Key.ToXmlString(false) + Environment.NewLine + Environment.NewLine;
-        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Public Key : " + certtificateData.GetPublicKeyString() + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Subject : " + certificateData.Subject + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Issuer : " + certificateData.Issuer + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "SerialNumber : " + certificateData.SerialNumber + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "From Date : " + certificateData.NotBefore.ToString("yyyy-MM-dd hh:mm:ss tt") + "             To Date : " + certificateData.NotAfter.ToString("yyyy-MM-dd hh:mm:ss tt") + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Thumbprint : " + certificateData.Thumbprint + Environment.NewLine + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Version : " + certificateData.Version.ToString() + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Public Key (XML) : " + certificateData.PublicKey.Key.ToXmlString(false) + Environment.NewLine + Environment.NewLine;
+        this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Public Key : " + certificateData.GetPublicKeyString() + Environment.NewLine + Environment.NewLine;
         X509Chain x509Chain = new X509Chain();
         x509Chain.ChainPolicy = new X509ChainPolicy();
         x509Chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
-        x509Chain.ChainPolicy.ExtraStore.Add(certtificateData);
-        X509Certificate2 certificate2 = certtificateData;
-        x509Chain.Build(certificate2);
+        x509Chain.ChainPolicy.ExtraStore.Add(certificateData);
+        x509Chain.Build(certificateData);
         if (x509Chain.ChainElements.Count > 0)
         {
           X509ChainElementCollection chainElements = x509Chain.ChainElements;
           int count = chainElements.Count;
           this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate Count : " + Convert.ToString(count) + Environment.NewLine + Environment.NewLine;
-          X509Certificate2 certificate = new X509Certificate2();
-          X509Certificate2 certificate3 = chainElements[count - 1].Certificate;
-          string[] split1 = certificate3.Subject.ToString().Trim().Split(new char[1]{'='});
-          if (split1.Length > 2)
+          X509Certificate2 rootCertificate = chainElements[count - 1].Certificate;
+          string[] subjectParts = rootCertificate.Subject.ToString().Trim().Split(new char[1]{'='});
+          if (subjectParts.Length > 2)
           {
-            string[] strArray2 = split1[1].Split(new char[1]{','});
-            if (((IEnumerable<string>)strArray2).Count<string>() > 1)
+            string[] rootNameParts = subjectParts[1].Split(new char[1]{','});
+            if (rootNameParts.Count<string>() > 1)
             {
-              this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate : " + strArray2[0].ToString() + Environment.NewLine + Environment.NewLine;
+              this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate : " + rootNameParts[0].ToString() + Environment.NewLine + Environment.NewLine;
             }
           }
           for (int index = 0; index < count; ++index)
           {
-            X509Certificate2 certificate4 = chainElements[index].Certificate;
-            this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate Info : " + certificate4.ToString() + Environment.NewLine + Environment.NewLine;
+            X509Certificate2 chainCertificate = chainElements[index].Certificate;
+            this.txtRENBELIXDetails.Text = this.txtRENBELIXDetails.Text + "Root Certificate Info : " + chainCertificate.ToString() + Environment.NewLine + Environment.NewLine;
           }
         }
         this.txtRENBELIXDetails.ReadOnly = true;
@@ -546,7 +535,7 @@ namespace RENBELIX.UI.WinFormsApp
         if (this.tabDigitalFileInfo.SelectedTab != this.tabPage1 || !(this.txtRENBELIXDetails.Text == string.Empty))
           return;
         this.tabDigitalFileInfo.SelectedTab = this.tabPage3;
-        int num = (int)MessageBox.Show("Invalid/Missing RENBELIX Token.");
+        MessageBox.Show("Invalid/Missing RENBELIX Token.");
       }
       catch
       {

@@ -222,7 +222,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                     //get the file name and bytes data
                                                     string strGetPDFbyteResp =
                                                         responsePDF.Content.ReadAsStringAsync().Result;
-                                                    EbillGetPDFbyteData GetMultiplePDFbyte =
+                                                    EbillGetPDFbyteData multiplePdfData =
                                                         JsonConvert
                                                             .DeserializeObject<EbillGetPDFbyteData>(
                                                                 strGetPDFbyteResp);
@@ -232,12 +232,12 @@ namespace RENBELIX.UI.WinFormsApp
                                                     // GetMultiplePageNo at the same index as each PDF,
                                                     // so the page list must be at least as long as the
                                                     // PDF list.
-                                                    if (GetMultiplePDFbyte != null &&
-                                                        GetMultiplePDFbyte.GetMultiplePDFbyte.Count > 0
-                                                        && GetMultiplePDFbyte.GetMultiplePageNo.Count > 0)
+                                                    if (multiplePdfData != null &&
+                                                        multiplePdfData.GetMultiplePDFbyte.Count > 0
+                                                        && multiplePdfData.GetMultiplePageNo.Count > 0)
                                                     {
                                                         for (int i = 0;
-                                                             i < GetMultiplePDFbyte.GetMultiplePDFbyte.Count;
+                                                             i < multiplePdfData.GetMultiplePDFbyte.Count;
                                                              i++)
                                                         {
                                                             // A string that is not valid base64 throws
@@ -246,27 +246,27 @@ namespace RENBELIX.UI.WinFormsApp
                                                             byte[]
                                                                 PdfBytes =
                                                                     Convert.FromBase64String(
-                                                                        GetMultiplePDFbyte
+                                                                        multiplePdfData
                                                                             .GetMultiplePDFbyte[i]); //file convert to byte-- from server
                                                             if (PdfBytes.Length != 0)
                                                             {
                                                                 // Signs the PDF with the token certificate and
                                                                 // places the signature on the page number given at
                                                                 // the same index.
-                                                                byte[] bytearraydatavalues =
+                                                                byte[] signedPdfBytes =
                                                                     CustomClass.GetPDFSignedData(DSCcertificate,
                                                                         PdfBytes, "1",
-                                                                        GetMultiplePDFbyte
+                                                                        multiplePdfData
                                                                             .GetMultiplePageNo[i]); //set image in selected pdf page no
                                                                 // Empty inputs or signing results are skipped, so
                                                                 // strMultipleBase64Data can end up shorter than the
                                                                 // list of PDFs received. For example, three PDFs
                                                                 // with one empty give two signed entries.
-                                                                if (bytearraydatavalues.Length != 0)
+                                                                if (signedPdfBytes.Length != 0)
                                                                 {
                                                                     ebill.strMultipleBase64Data.Add(Convert
                                                                         .ToBase64String(
-                                                                            bytearraydatavalues));
+                                                                            signedPdfBytes));
                                                                 }
                                                             }
                                                         }
@@ -295,14 +295,14 @@ namespace RENBELIX.UI.WinFormsApp
                                                                 // The server's ResponseStatus text is shown as is,
                                                                 // in both the label and a message box.
                                                                 SignatureApiResponse
-                                                                    strApiResponse =
+                                                                    apiResponse =
                                                                         new JavaScriptSerializer().Deserialize<
                                                                             SignatureApiResponse>(
                                                                             responseMessage.Content
                                                                                 .ReadAsStringAsync().Result);
                                                                 this.lblProcessing3.Visible = true;
-                                                                this.lblProcessing3.Text = strApiResponse.ResponseStatus;
-                                                                MessageBox.Show(strApiResponse.ResponseStatus,
+                                                                this.lblProcessing3.Text = apiResponse.ResponseStatus;
+                                                                MessageBox.Show(apiResponse.ResponseStatus,
                                                                     "Caption",
                                                                     MessageBoxButtons.OK);
                                                                 // The form closes after the upload attempt, whether
@@ -356,12 +356,12 @@ namespace RENBELIX.UI.WinFormsApp
                                                 // documents. Only its Hash512 is replaced on each
                                                 // pass before signing.
                                                 ICommonRENBELIXData objCommonRENBELIXData = new SHAEncrypt();
-                                                clsWinRENBELIX CommonData = new clsWinRENBELIX();
+                                                clsWinRENBELIX signParameters = new clsWinRENBELIX();
                                                 if (ebill._ddoDscdocumentList.Count > 0)
                                                 {
 
                                                     //for Multiple(signer event--arraylist loop)
-                                                    foreach (var Multipleddodscdoc
+                                                    foreach (var ddoDscDocument
                                                              in ebill._ddoDscdocumentList)
 
                                                     {
@@ -370,9 +370,9 @@ namespace RENBELIX.UI.WinFormsApp
                                                         // The stored hash is decoded from base64 and signed
                                                         // directly, so no document content is fetched in
                                                         // this mode.
-                                                        CommonData.Hash512 =
+                                                        signParameters.Hash512 =
                                                             Convert.FromBase64String(
-                                                                Multipleddodscdoc.Base64HashList1);
+                                                                ddoDscDocument.Base64HashList1);
 
                                                         // The SHAEncrypt implementation signs the hash with
                                                         // the token certificate. It returns the public key
@@ -380,7 +380,7 @@ namespace RENBELIX.UI.WinFormsApp
                                                         List<RENBELIXCommonData>
                                                             lstcommonData =
                                                                 objCommonRENBELIXData.GetCommonSignedData(
-                                                                    DSCcertificate, CommonData);
+                                                                    DSCcertificate, signParameters);
 
                                                         // When signing returns null, the entry is still
                                                         // added below but carries no signature parts and no
@@ -411,11 +411,11 @@ namespace RENBELIX.UI.WinFormsApp
                                                             }
 
                                                             MultipleRenbelixDoc.strFileName =
-                                                                Multipleddodscdoc.FileName;
+                                                                ddoDscDocument.FileName;
                                                             MultipleRenbelixDoc.strFolderName =
-                                                                Multipleddodscdoc.FolderName;
+                                                                ddoDscDocument.FolderName;
                                                             MultipleRenbelixDoc.Base64HashList1 =
-                                                                Multipleddodscdoc.Base64HashList1;
+                                                                ddoDscDocument.Base64HashList1;
 
                                                         }
 
@@ -445,14 +445,14 @@ namespace RENBELIX.UI.WinFormsApp
                                                     // A non-success status is reported as in PDF mode.
                                                     if (httpsignparamresponse.IsSuccessStatusCode)
                                                     {
-                                                        SignatureApiResponse strApiResponse =
+                                                        SignatureApiResponse apiResponse =
                                                             new JavaScriptSerializer()
                                                                 .Deserialize<SignatureApiResponse>(
                                                                     httpsignparamresponse.Content
                                                                         .ReadAsStringAsync().Result);
                                                         this.lblProcessing3.Visible = true;
-                                                        this.lblProcessing3.Text = strApiResponse.ResponseStatus;
-                                                        MessageBox.Show(strApiResponse.ResponseStatus,
+                                                        this.lblProcessing3.Text = apiResponse.ResponseStatus;
+                                                        MessageBox.Show(apiResponse.ResponseStatus,
                                                             "Caption",
                                                             MessageBoxButtons.OK);
                                                         this.Close();
