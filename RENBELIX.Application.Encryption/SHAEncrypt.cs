@@ -29,7 +29,7 @@ namespace RENBELIX.Application.Encryption
 			// Open the certificate store.
 			X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 			store.Open(OpenFlags.OpenExistingOnly);
-			X509Certificate2Collection collection = (X509Certificate2Collection)store.Certificates;
+			X509Certificate2Collection collection = store.Certificates;
 			X509Certificate2 x509 = new X509Certificate2();
 			X509Certificate2 publicKeyCertificate = new X509Certificate2();
 
@@ -37,7 +37,6 @@ namespace RENBELIX.Application.Encryption
 			for (int i = 0; i < collection.Count; i++)
 			{
 				x509 = collection[i];
-				string m_szPublicKey = x509.Subject;
 				List<X509KeyUsageExtension> ext = x509.Extensions.OfType<X509KeyUsageExtension>().ToList();
 				if (string.Compare(x509.SerialNumber, serialNumber, StringComparison.InvariantCultureIgnoreCase) == 0)
 				{
@@ -87,19 +86,18 @@ namespace RENBELIX.Application.Encryption
 		List<DigitalData> IData.GetSignedData(X509Certificate2 useCertificate,
 		   AppParameters _appParameters)
 		{
-			return lstData(useCertificate, _appParameters);
+			return GetSignedDataList(useCertificate, _appParameters);
 		}
 
-		public List<DigitalData> lstData(X509Certificate2 useCertificate, AppParameters _appParameters)
+		public List<DigitalData> GetSignedDataList(X509Certificate2 useCertificate, AppParameters _appParameters)
 		{
 			byte[] exponent = null;
 			byte[] modulus = null;
-			byte[] biggestSignOut = null;
+			byte[] hashSignature = null;
 			byte[] hashData = null;
 			byte[] pubkeybytes = null;
 			XmlElement xmlDigitalSignature = null;
 			List<DigitalData> lstDigitalData = new List<DigitalData>();
-			bool IsCertificateFound = false;
 			try
 			{
 				CspParameters cspParameters = null;
@@ -144,21 +142,21 @@ namespace RENBELIX.Application.Encryption
 					signedXml.SignedInfo.SignatureMethod = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
 					signedXml.SignedInfo.CanonicalizationMethod = "http://www.w3.org/2001/10/xml-exc-c14n#";
 					// Create a reference to be signed.
-					Reference refere = new Reference();
-					refere.Uri = "";
+					Reference reference = new Reference();
+					reference.Uri = "";
 					string URi = "http://www.w3.org/2001/04/xmlenc#sha256";
 
 					// Add an enveloped transformation to the reference.
-					refere.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-					refere.AddTransform(new XmlDsigExcC14NTransform());
+					reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+					reference.AddTransform(new XmlDsigExcC14NTransform());
 
-					refere.DigestMethod = URi;
-					signedXml.AddReference(refere);
+					reference.DigestMethod = URi;
+					signedXml.AddReference(reference);
 
 					// Include the public key of the certificate in the assertion.
 					KeyInfo keyInfo = new KeyInfo();
 					keyInfo.AddClause(new KeyInfoX509Data(useCertificate));
-					keyInfo.AddClause(new RSAKeyValue((RSA)signingKey));
+					keyInfo.AddClause(new RSAKeyValue(signingKey));
 					signedXml.KeyInfo = keyInfo;
 					signedXml.ComputeSignature();
 					// Append the element to the XML document.
@@ -170,15 +168,15 @@ namespace RENBELIX.Application.Encryption
 
 					xmlDigitalSignature = signedXml.GetXml();
 
-					biggestSignOut = HashAndSignBytes(_appParameters.Hash512, param);
+					hashSignature = HashAndSignBytes(_appParameters.Hash512, param);
 					pubkeybytes = useCertificate.GetPublicKey();
 					#region Add Data to Output List
-					List<DigitalData> lstData = new List<DigitalData>()
+					lstDigitalData = new List<DigitalData>()
 					{
 						new DigitalData()
 						{
 							hash = hashData,
-							digitalSignatue = biggestSignOut,
+							digitalSignatue = hashSignature,
 							exponent = exponent,
 							modulus = modulus,
 							pubKeyBytesData = pubkeybytes,
@@ -193,7 +191,6 @@ namespace RENBELIX.Application.Encryption
 							strXmlSignNode= xmlDigitalSignature.InnerXml.ToString(),
 						}
 					};
-					lstDigitalData = lstData;
 					#endregion
 				}
 			}
@@ -208,26 +205,25 @@ namespace RENBELIX.Application.Encryption
 
 		public static string StringData(XDocument xmlDoc)
 		{
-			using (var str = new StringWriter())
+			using (var stringWriter = new StringWriter())
 			{
-				using (XmlTextWriter xw = new XmlTextWriter(str))
+				using (XmlTextWriter xw = new XmlTextWriter(stringWriter))
 				{
 					xmlDoc.WriteTo(xw);
-					string s = str.ToString();
-					return s;
+					return stringWriter.ToString();
 				}
 			}
 		}
 
 		#region private functions ********************
 
-		private bool VerifyPin(string Cert)
+		private bool VerifyPin(string serialNumber)
 		{
 			byte[] hashData = null;
 			// Open the certificate store.
 			X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 			store.Open(OpenFlags.OpenExistingOnly);
-			X509Certificate2Collection collection = (X509Certificate2Collection)store.Certificates;
+			X509Certificate2Collection collection = store.Certificates;
 			X509Certificate2 x509 = new X509Certificate2();
 			X509Certificate2 publicKeyCertificate = new X509Certificate2();
 
@@ -235,9 +231,8 @@ namespace RENBELIX.Application.Encryption
 			for (int i = 0; i < collection.Count; i++)
 			{
 				x509 = collection[i];
-				string m_szPublicKey = x509.Subject;
 				List<X509KeyUsageExtension> ext = x509.Extensions.OfType<X509KeyUsageExtension>().ToList();
-				if (string.Compare(x509.SerialNumber, Cert.Trim().ToLower(), StringComparison.InvariantCultureIgnoreCase) == 0)//set returned Certificate
+				if (string.Compare(x509.SerialNumber, serialNumber.Trim().ToLower(), StringComparison.InvariantCultureIgnoreCase) == 0)//set returned Certificate
 				{
 					for (int j = 0; j < ext.Count; j++)
 					{
@@ -287,14 +282,13 @@ namespace RENBELIX.Application.Encryption
 			isCertificateFound = false;
 			X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 			store.Open(OpenFlags.OpenExistingOnly);
-			X509Certificate2Collection collection = (X509Certificate2Collection)store.Certificates;
+			X509Certificate2Collection collection = store.Certificates;
 			X509Certificate2 x509 = new X509Certificate2();
 			X509Certificate2 certificate = new X509Certificate2();
 			// Get the first cert with the given serial number.
 			for (int i = 0; i < collection.Count; i++)
 			{
 				x509 = collection[i];
-				string m_szPublicKey = x509.Subject;
 				List<X509KeyUsageExtension> ext = x509.Extensions.OfType<X509KeyUsageExtension>().ToList();
 				if (string.Compare(x509.SerialNumber.ToLower(), serialNumber.ToLower(), StringComparison.InvariantCultureIgnoreCase) == 0)
 				{
@@ -324,9 +318,8 @@ namespace RENBELIX.Application.Encryption
 				RSAalg.ImportParameters(Key);
 				return RSAalg.SignData(DataToSign, new SHA512CryptoServiceProvider());
 			}
-			catch (CryptographicException e)
+			catch (CryptographicException)
 			{
-				string anyexception = e.Message;
 				return null;
 			}
 		}
@@ -359,7 +352,7 @@ namespace RENBELIX.Application.Encryption
 		{
 			byte[] exponent = null;
 			byte[] modulus = null;
-			byte[] biggestSignOut = null;
+			byte[] hashSignature = null;
 			byte[] pubkeybytes = null;
 
 			XmlElement xmlDigitalSignature = null;
@@ -400,16 +393,16 @@ namespace RENBELIX.Application.Encryption
 				signedXml.SignedInfo.SignatureMethod = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
 				signedXml.SignedInfo.CanonicalizationMethod = "http://www.w3.org/2001/10/xml-exc-c14n#";
 				// Create a reference to be signed.
-				Reference refere = new Reference();
-				refere.Uri = "";
+				Reference reference = new Reference();
+				reference.Uri = "";
 				// Add an enveloped transformation to the reference.
-				refere.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-				refere.AddTransform(new XmlDsigExcC14NTransform());
-				signedXml.AddReference(refere);
+				reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+				reference.AddTransform(new XmlDsigExcC14NTransform());
+				signedXml.AddReference(reference);
 				// Include the public key of the certificate in the assertion.
 				KeyInfo keyInfo = new KeyInfo();
 				keyInfo.AddClause(new KeyInfoX509Data(useCertificate));
-				keyInfo.AddClause(new RSAKeyValue((RSA)signingKey));
+				keyInfo.AddClause(new RSAKeyValue(signingKey));
 				signedXml.KeyInfo = keyInfo;
 
 				signedXml.ComputeSignature();
@@ -422,33 +415,31 @@ namespace RENBELIX.Application.Encryption
 
 				xmlDigitalSignature = signedXml.GetXml();
 
-				biggestSignOut = HashAndSignBytes(_appParameters.Hash512, param);
+				hashSignature = HashAndSignBytes(_appParameters.Hash512, param);
 				pubkeybytes = useCertificate.GetPublicKey();
 
 				#region Add Data
-				List<RENBELIXCommonData> lstData = new List<RENBELIXCommonData>()
+				lstRENBELIXCommonData = new List<RENBELIXCommonData>()
 				{
 					new RENBELIXCommonData()
 					{
-						signedHash = biggestSignOut,
+						signedHash = hashSignature,
 						exponent = exponent,
 						modulus = modulus,
 						pubKeyBytesData = pubkeybytes,
 						strDigitalSignature = xmlDigitalSignature.OuterXml.ToString()
 					}
 				};
-
-				lstRENBELIXCommonData = lstData;
 				#endregion
 			}
 			return lstRENBELIXCommonData;
 		}
 
-		public List<DigitalData> CommonXMLSign(X509Certificate2 useCertificate, byte[] documnetHash)
+		public List<DigitalData> CommonXMLSign(X509Certificate2 useCertificate, byte[] documentHash)
 		{
 			byte[] exponent = null;
 			byte[] modulus = null;
-			byte[] biggestSignOut = null;
+			byte[] hashSignature = null;
 			byte[] pubkeybytes = null;
 			XmlElement xmlDigitalSignature = null;
 			List<DigitalData> lstDigitalData = new List<DigitalData>();
@@ -503,17 +494,17 @@ namespace RENBELIX.Application.Encryption
 					signedXml.SignedInfo.CanonicalizationMethod = "http://www.w3.org/2001/10/xml-exc-c14n#";
 					// Create a reference to be signed.
 					//Reference Is our xml, rest all are transformation
-					Reference refere = new Reference();
-					refere.Uri = "";
+					Reference reference = new Reference();
+					reference.Uri = "";
 					// Add an enveloped transformation to the reference.
-					refere.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-					refere.AddTransform(new XmlDsigExcC14NTransform());
-					signedXml.AddReference(refere);
+					reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+					reference.AddTransform(new XmlDsigExcC14NTransform());
+					signedXml.AddReference(reference);
 					/*Include the public key of the certificate in the assertion.
 					 * It will add <KeyInfo><X509Data></X509Data><RSAKeyValue></RSAKeyValue></KeyInfo> in XML.*/
 					KeyInfo keyInfo = new KeyInfo();
 					keyInfo.AddClause(new KeyInfoX509Data(useCertificate));
-					keyInfo.AddClause(new RSAKeyValue((RSA)signingKey));
+					keyInfo.AddClause(new RSAKeyValue(signingKey));
 					signedXml.KeyInfo = keyInfo;
 					signedXml.ComputeSignature();
 					// Append the element to the XML document.
@@ -525,16 +516,16 @@ namespace RENBELIX.Application.Encryption
 
 					xmlDigitalSignature = signedXml.GetXml();
 
-					biggestSignOut = HashAndSignBytes(documnetHash, param);
+					hashSignature = HashAndSignBytes(documentHash, param);
 					pubkeybytes = useCertificate.GetPublicKey();
 
 					#region Add Data
-					List<DigitalData> lstData = new List<DigitalData>()
+					lstDigitalData = new List<DigitalData>()
 					{
 						new DigitalData()
 						{
-							hash = biggestSignOut,
-							digitalSignatue = biggestSignOut,
+							hash = hashSignature,
+							digitalSignatue = hashSignature,
 							exponent = exponent,
 							modulus = modulus,
 							pubKeyBytesData = pubkeybytes,
@@ -542,7 +533,6 @@ namespace RENBELIX.Application.Encryption
 							strXmlSignNode= xmlDigitalSignature.InnerXml.ToString(),
 						}
 					};
-					lstDigitalData = lstData;
 					#endregion
 				}
 			}
@@ -590,16 +580,16 @@ namespace RENBELIX.Application.Encryption
 
 				RSACryptoServiceProvider myRSAKey = (RSACryptoServiceProvider)(new X509Certificate2(userCertificate.RawData).PublicKey.Key);
 
-				byte[] par = HashAndSignBytes(_appParameters.Hash512, param);
+				byte[] hashSignature = HashAndSignBytes(_appParameters.Hash512, param);
 
 				iTextsigpdf.IExternalSignature pks = new iTextSharp.text.pdf.security.X509Certificate2Signature(userCertificate, "SHA-256");
 				IList<Org.BouncyCastle.X509.X509Certificate> chain = new List<Org.BouncyCastle.X509.X509Certificate>();
 				chain.Add(Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(userCertificate));
-				byte[] objParam;
+				byte[] signedPdf;
 				
 				using (iTextpdf.PdfReader reader = new iTextpdf.PdfReader(_appParameters.FileBytes))
                 {
-					int Pagesize = reader.NumberOfPages;
+					int signaturePage = reader.NumberOfPages;
 					string Position = "1";
 
 					using (MemoryStream memoryStream = new MemoryStream())
@@ -623,28 +613,28 @@ namespace RENBELIX.Application.Encryption
 						SignatureAppearance rect3 = new SignatureAppearance();
 						rect3.AppearanceRectangle = new Itext.Rectangle(150, 105, 223, 10);
 
-						int n = reader.NumberOfPages;
+						int pageCount = reader.NumberOfPages;
 
-						if (Position == "1" && Pagesize <= n && Pagesize > 0)
+						if (Position == "1" && signaturePage <= pageCount && signaturePage > 0)
 						{
 							appearance = stamp.SignatureAppearance;
-							appearance.SetVisibleSignature(rect1.AppearanceRectangle, Pagesize, "Signature1");
+							appearance.SetVisibleSignature(rect1.AppearanceRectangle, signaturePage, "Signature1");
 						}
-						else if (Position == "2" && Pagesize <= n && Pagesize > 0)
+						else if (Position == "2" && signaturePage <= pageCount && signaturePage > 0)
 						{
 							appearance = stamp.SignatureAppearance;
-							appearance.SetVisibleSignature(rect2.AppearanceRectangle, Pagesize, "Signature2");
+							appearance.SetVisibleSignature(rect2.AppearanceRectangle, signaturePage, "Signature2");
 						}
-						else if (Position == "3" && Pagesize <= n && Pagesize > 0)
+						else if (Position == "3" && signaturePage <= pageCount && signaturePage > 0)
 						{
 							appearance = stamp.SignatureAppearance;
-							appearance.SetVisibleSignature(rect3.AppearanceRectangle, Pagesize, "Signature3");
+							appearance.SetVisibleSignature(rect3.AppearanceRectangle, signaturePage, "Signature3");
 						}
 						else
 						{
 
-							if (Pagesize <= n && Pagesize > 0)
-								appearance.SetVisibleSignature(rect1.AppearanceRectangle, Pagesize, "Signature");
+							if (signaturePage <= pageCount && signaturePage > 0)
+								appearance.SetVisibleSignature(rect1.AppearanceRectangle, signaturePage, "Signature");
 
 						}
 
@@ -655,22 +645,20 @@ namespace RENBELIX.Application.Encryption
 						//close the stamper
 						stamp.Close();
 						// to Byte array...
-						objParam = memoryStream.ToArray();
+						signedPdf = memoryStream.ToArray();
 					}
 				}
 
-				List<RENBELIXCommonData> lstData = new List<RENBELIXCommonData>()
+				lstRENBELIXCommonData = new List<RENBELIXCommonData>()
 				{
 					new RENBELIXCommonData()
 					{
-						signedHash = par,
+						signedHash = hashSignature,
 						exponent = exponent,
 						modulus = modulus,
-						pubKeyBytesData = objParam.ToArray()
+						pubKeyBytesData = signedPdf.ToArray()
 					}
 				};
-
-				lstRENBELIXCommonData = lstData;
 			}
 			return lstRENBELIXCommonData;
 		}
@@ -682,7 +670,7 @@ namespace RENBELIX.Application.Encryption
 			byte[] pubkeybytes = null;
 
 			XmlElement xmlDigitalSignature = null;
-			string SignedXml = string.Empty;
+			string signedXmlText = string.Empty;
 			if (useCertificate != null)
 			{
 				try
@@ -697,50 +685,50 @@ namespace RENBELIX.Application.Encryption
 					#endregion Key Generation
 
 					#region Sign Xml
-					var strXmlDoc = new XmlDocument();
-					strXmlDoc.LoadXml(strxmlDoc);
-					SignedXml signedXml = new SignedXml(strXmlDoc.DocumentElement);
+					var xmlDocument = new XmlDocument();
+					xmlDocument.LoadXml(strxmlDoc);
+					SignedXml signedXml = new SignedXml(xmlDocument.DocumentElement);
 					signedXml.SigningKey = useCertificate.GetRSAPrivateKey();
 					signedXml.SignedInfo.SignatureMethod = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
 					signedXml.SignedInfo.CanonicalizationMethod = "http://www.w3.org/2001/10/xml-exc-c14n#";
-					Reference objReference = new Reference();
-					objReference.Uri = string.Empty;
+					Reference reference = new Reference();
+					reference.Uri = string.Empty;
 					string URi = "http://www.w3.org/2001/04/xmlenc#sha256";
-					objReference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
-					objReference.AddTransform(new XmlDsigExcC14NTransform());
-					objReference.DigestMethod = URi;
-					signedXml.AddReference(objReference);
+					reference.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+					reference.AddTransform(new XmlDsigExcC14NTransform());
+					reference.DigestMethod = URi;
+					signedXml.AddReference(reference);
 					KeyInfo keyInfo = new KeyInfo();
 					keyInfo.AddClause(new KeyInfoX509Data(useCertificate));
 					signedXml.KeyInfo = keyInfo;
 					signedXml.ComputeSignature();
 					// adding signature to root
-					if (strXmlDoc.DocumentElement != null)
+					if (xmlDocument.DocumentElement != null)
 					{
-						strXmlDoc.DocumentElement.AppendChild(signedXml.GetXml());
+						xmlDocument.DocumentElement.AppendChild(signedXml.GetXml());
 					}
 					xmlDigitalSignature = signedXml.GetXml();
 					#endregion Sign Xml
 
 					pubkeybytes = useCertificate.GetPublicKey();
-					XDocument xmlDoc = strXmlDoc.ToXDocument();
-					var root = strXmlDoc.LastChild.Name;
+					XDocument xmlDoc = xmlDocument.ToXDocument();
+					var root = xmlDocument.LastChild.Name;
 					root = "</" + root + ">";
-					var objString = StringData(xmlDoc);
-					var incoding_to_remove = "utf-16";
-					var incoding_to_New = "utf-8";
-					objString = objString.Replace(incoding_to_remove, incoding_to_New);
+					var documentText = StringData(xmlDoc);
+					var encodingToRemove = "utf-16";
+					var newEncoding = "utf-8";
+					documentText = documentText.Replace(encodingToRemove, newEncoding);
 					var SignXML = xmlDigitalSignature.OuterXml.ToString();
-					SignXML = objString.Replace(root, "");
+					SignXML = documentText.Replace(root, "");
 
-					SignedXml = SignXML.Replace(incoding_to_remove, "") + root;
+					signedXmlText = SignXML.Replace(encodingToRemove, "") + root;
 				}
 				catch (Exception ex)
 				{
 					throw ex;
 				}
 			}
-			return SignedXml;
+			return signedXmlText;
 		}
 	}
 }

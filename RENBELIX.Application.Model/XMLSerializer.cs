@@ -47,15 +47,15 @@ namespace RENBELIX.Application.Model
         public static XmlDocument ToXML(T serializableObject, string rootName)
         {
             Type objectType = typeof(T);
-            XmlAttributeOverrides xmlOverRides = new XmlAttributeOverrides();
-            XmlAttributes Xmlatt = new XmlAttributes();
+            XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
+            XmlAttributes xmlAttributes = new XmlAttributes();
             XmlRootAttribute xmlRoot = new XmlRootAttribute(rootName);
-            Xmlatt.XmlRoot = xmlRoot;
+            xmlAttributes.XmlRoot = xmlRoot;
             // With rootName "Request", a TokenData becomes <Request>...</Request> instead of
             // <TokenData>.
-            xmlOverRides.Add(objectType, Xmlatt);
+            xmlOverrides.Add(objectType, xmlAttributes);
 
-            XmlSerializer serializer = new XmlSerializer(objectType, xmlOverRides);
+            XmlSerializer serializer = new XmlSerializer(objectType, xmlOverrides);
 
             using (MemoryStream stream = new MemoryStream())
             {

@@ -281,8 +281,8 @@ namespace RENBELIX.UI.WinFormsApp
                 renbeLixErrorLogData.UserName = UserName;
                 renbeLixErrorLogData.WindowUser = WindowsIdentity.GetCurrent().Name;
 
-                var WebClientDNS = GetLocalIPAddress();
-                renbeLixErrorLogData.CreatedClientIP = WebClientDNS.Item1.ToString();
+                var clientIp = GetLocalIPAddress();
+                renbeLixErrorLogData.CreatedClientIP = clientIp.Item1.ToString();
                 string APIUrl = string.Empty;
                 string[] ApiDomain = ApiBaseAdress.Split('/');
                 if (ApiDomain[0].Length > 0 && ApiDomain[2].Length > 0 && ApiDomain[3].Length > 0 && ApiDomain[4].Length > 0)
@@ -328,20 +328,20 @@ namespace RENBELIX.UI.WinFormsApp
 
         private void ConstructorEPPOSign(PPOSign eppoSign)
         {
-            PPODisplay pefmsSign;
+            PPODisplay ppoDisplay;
             try
             {
-                pefmsSign = new PPODisplay();
+                ppoDisplay = new PPODisplay();
                 if (eppoSign != null)
                 {
-                    pefmsSign.ActionName = eppoSign.DisplayProperties[0].ActionName;
-                    pefmsSign.PPObtnText = eppoSign.DisplayProperties[0].PPObtnText;
-                    pefmsSign.PPODigitalSignbtnName = eppoSign.DisplayProperties[0].PPODigitalSignbtnName;
-                    pefmsSign.GrpDisplayName = eppoSign.DisplayProperties[0].GrpDisplayName;
-                    pefmsSign.lblPensionType = eppoSign.DisplayProperties[0].lblPensionType;
-                    pefmsSign.lblPPONumber = eppoSign.DisplayProperties[0].lblPPONumber;
-                    pefmsSign.TabName = eppoSign.DisplayProperties[0].TabName;
-                    pefmsSign.lstCtrlInfo = eppoSign.DisplayProperties[0].lstCtrlInfo;
+                    ppoDisplay.ActionName = eppoSign.DisplayProperties[0].ActionName;
+                    ppoDisplay.PPObtnText = eppoSign.DisplayProperties[0].PPObtnText;
+                    ppoDisplay.PPODigitalSignbtnName = eppoSign.DisplayProperties[0].PPODigitalSignbtnName;
+                    ppoDisplay.GrpDisplayName = eppoSign.DisplayProperties[0].GrpDisplayName;
+                    ppoDisplay.lblPensionType = eppoSign.DisplayProperties[0].lblPensionType;
+                    ppoDisplay.lblPPONumber = eppoSign.DisplayProperties[0].lblPPONumber;
+                    ppoDisplay.TabName = eppoSign.DisplayProperties[0].TabName;
+                    ppoDisplay.lstCtrlInfo = eppoSign.DisplayProperties[0].lstCtrlInfo;
                     try
                     {
                         if (eppoSign.DisplayProperties[0].RENBELIXSerialNumber != "")
@@ -374,17 +374,16 @@ namespace RENBELIX.UI.WinFormsApp
                     this.TopMost = false;
                     tabPage3.Text = eppoSign.DisplayProperties[0].GrpDisplayName;
                     // Display Common Property
-                    int txtlength = pefmsSign.ActionName.Length;
-                    int w = (txtlength * 9) + 30;
+                    int txtlength = ppoDisplay.ActionName.Length;
+                    int btnWidth = (txtlength * 9) + 30;
 
-                    btnePPoSign.Text = pefmsSign.ActionName;
-                    btnePPoSign.Location = new Point(this.Width - (w + 60), btnEbillSign.Location.Y);
-                    btnePPoSign.Size = new Size(w, 33);
+                    btnePPoSign.Text = ppoDisplay.ActionName;
+                    btnePPoSign.Location = new Point(this.Width - (btnWidth + 60), btnEbillSign.Location.Y);
+                    btnePPoSign.Size = new Size(btnWidth, 33);
                     btnePPoSign.Visible = true;
                     btnAction.Visible = false;
 
-                    List<ClsInfo> clist = pefmsSign.lstCtrlInfo;
-                    int tabid = 0;
+                    List<ClsInfo> clist = ppoDisplay.lstCtrlInfo;
                     int grpXLocation = 10;
                     int grpYLocation = 10;
                     int panelX = 20;
@@ -404,14 +403,14 @@ namespace RENBELIX.UI.WinFormsApp
                         if (!isDisplayPropLoad)
                         {
                             GroupBox g1 = new GroupBox();
-                            g1.Name = "grp" + pefmsSign.GrpDisplayName;
+                            g1.Name = "grp" + ppoDisplay.GrpDisplayName;
                             Panel p1 = new Panel();
-                            p1.Name = "pnl" + pefmsSign.GrpDisplayName;
+                            p1.Name = "pnl" + ppoDisplay.GrpDisplayName;
                             g1.Location = new Point(grpXLocation, grpYLocation);
                             g1.Size = new Size(tabPage3.Width - 30, tabPage3.Height - 45);
                             p1.Location = new Point(grpXLocation, grpYLocation + 10);
                             p1.Size = new Size(tabPage3.Width - 50, tabPage3.Height - 80);
-                            g1.Text = pefmsSign.GrpDisplayName;
+                            g1.Text = ppoDisplay.GrpDisplayName;
                             g1.Font = new Font("Calibri", (float)11.25, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
                             g1.ForeColor = Color.FromArgb(64, 64, 64);
                             p1.AutoScroll = true;
@@ -420,9 +419,7 @@ namespace RENBELIX.UI.WinFormsApp
                             ctrlgrp = g1;
                             ctrlpnl = p1;
                             isDisplayPropLoad = true;
-                            tabid++;
                         }
-                        GroupBox grp = (GroupBox)ctrlgrp;
                         Panel pnl = (Panel)ctrlpnl;
                         if (item.DisplayValue.Length > 30)
                         {
@@ -432,8 +429,7 @@ namespace RENBELIX.UI.WinFormsApp
                         }
                         if (iSetCount == 1)
                             panelY = divH * (iDisplayCount + (iDisplayCount - 1));
-                        int treatmentX = panelX;
-                        int treatmentY = panelY;
+                        int controlX = panelX;
                         int tboxwidth = 0;
                         if (item.DisplayValue.Length > 30)
                         {
@@ -443,53 +439,53 @@ namespace RENBELIX.UI.WinFormsApp
                                 iSetCount = 1;
                                 panelcount++;
                                 tboxwidth = 669;
-                                treatmentX = 10;
+                                controlX = 10;
                             }
                             else
                             {
                                 tboxwidth = 669;
                                 panelX = 20;
-                                treatmentX = panelX - 10;
+                                controlX = panelX - 10;
                             }
                         }
                         else
                         {
                             if (iSetCount == 1)
                             {
-                                treatmentX = panelX - 10;
+                                controlX = panelX - 10;
                             }
                             else
                             {
                                 if (iSetCount % 2 != 0)
                                 {
-                                    treatmentX = panelX + 70;
+                                    controlX = panelX + 70;
                                 }
                                 else
                                 {
                                     if (panelcount % 2 != 0)
-                                        treatmentX = panelX - 10;
+                                        controlX = panelX - 10;
                                     else
-                                        treatmentX = panelX + 70;
+                                        controlX = panelX + 70;
                                 }
                             }
                         }
 
 
-                        Label lbl_leftrebate = new Label();
-                        lbl_leftrebate.AutoSize = true;
-                        lbl_leftrebate.Font = new Font("Microsoft Sans Serif", (float)9.75, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-                        lbl_leftrebate.Location = new Point(treatmentX, panelY);
-                        lbl_leftrebate.Name = "lbl" + lblids.ToString();
-                        lbl_leftrebate.Size = new Size(230, 23);
+                        Label lblKey = new Label();
+                        lblKey.AutoSize = true;
+                        lblKey.Font = new Font("Microsoft Sans Serif", (float)9.75, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+                        lblKey.Location = new Point(controlX, panelY);
+                        lblKey.Name = "lbl" + lblids.ToString();
+                        lblKey.Size = new Size(230, 23);
 
-                        lbl_leftrebate.Text = item.DisplayName;
-                        pnl.Controls.Add(lbl_leftrebate);
+                        lblKey.Text = item.DisplayName;
+                        pnl.Controls.Add(lblKey);
                         lblids++;
                         if (iSetCount == 1)
                         {
                             iSetCount++;
                             panelX = panelX + divW;
-                            treatmentX = panelX;
+                            controlX = panelX;
                         }
                         else
                         {
@@ -498,31 +494,31 @@ namespace RENBELIX.UI.WinFormsApp
                             {
                                 if (iSetCount > 1)
                                     panelX = panelX + divW;
-                                treatmentX = panelX + 80;
+                                controlX = panelX + 80;
                             }
                             else
                             {
                                 if (iSetCount > 1)
                                     panelX = panelX + divW;
-                                treatmentX = panelX;
+                                controlX = panelX;
                                 if (panelcount % 2 == 0)
-                                    treatmentX = panelX + 80;
+                                    controlX = panelX + 80;
                             }
                         }
 
-                        TextBox txt1 = new TextBox();
-                        txt1.Enabled = false;
-                        txt1.Font = new Font("Microsoft Sans Serif", (float)9.75, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-                        txt1.Location = new Point(treatmentX, panelY);
-                        txt1.Multiline = true;
-                        txt1.Name = "lbl" + lblids.ToString();
-                        txt1.ReadOnly = true;
-                        txt1.Text = item.DisplayValue;
+                        TextBox txtValue = new TextBox();
+                        txtValue.Enabled = false;
+                        txtValue.Font = new Font("Microsoft Sans Serif", (float)9.75, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+                        txtValue.Location = new Point(controlX, panelY);
+                        txtValue.Multiline = true;
+                        txtValue.Name = "lbl" + lblids.ToString();
+                        txtValue.ReadOnly = true;
+                        txtValue.Text = item.DisplayValue;
                         if (tboxwidth > 0)
-                            txt1.Size = new Size(tboxwidth, 24);
+                            txtValue.Size = new Size(tboxwidth, 24);
                         else
-                            txt1.Size = new Size(230, 24);
-                        pnl.Controls.Add(txt1);
+                            txtValue.Size = new Size(230, 24);
+                        pnl.Controls.Add(txtValue);
                         if (tboxwidth > 0)
                         {
                             iSetCount = 1;
@@ -647,8 +643,6 @@ namespace RENBELIX.UI.WinFormsApp
                                                     //Get Public Key
                                                     byte[] pubKeyBytesData = null;
                                                     string strDigitalSignature = string.Empty;
-                                                    string strXmlCertificateNode = string.Empty;
-                                                    string strCertificatePath = string.Empty;
                                                     string strXmlSignNode = string.Empty;
                                                     //calling into its own XML Sign Encryption Class
                                                     XMLSignData xMLSignData = new XMLSignData();
