@@ -63,7 +63,6 @@ namespace RENBELIX.UI.WinFormsApp
                 {
                     if (lstModules.Contains(Data.ModuleName.Trim().ToLower()))
                     {
-                        _appParameters = new AppParameters();
                         _appParameters = Data;
                         var clientIp = GetLocalIPAddress();
                         _appParameters.ClientIP = (clientIp.IPAddress);
@@ -113,28 +112,28 @@ namespace RENBELIX.UI.WinFormsApp
 
                         try
                         {
-                            HttpResponseMessage _res = client.PostAsync(Data.OutputFilePath, contents).Result;
-                            if (_res.IsSuccessStatusCode)
+                            HttpResponseMessage response = client.PostAsync(Data.OutputFilePath, contents).Result;
+                            if (response.IsSuccessStatusCode)
                             {
-                                clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
+                                clsWinRENBELIX winRenbelixParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(response.Content.ReadAsStringAsync().Result);
                                 var clientIp = GetLocalIPAddress();
-                                _clsWinRENBELIXParameters.WinClientIP = (clientIp.IPAddress);
-                                _clsWinRENBELIXParameters.MACAddress = clientIp.MACAddress;
-                                _clsWinRENBELIXParameters.VPNIP = clientIp.VPNIP;
+                                winRenbelixParameters.WinClientIP = (clientIp.IPAddress);
+                                winRenbelixParameters.MACAddress = clientIp.MACAddress;
+                                winRenbelixParameters.VPNIP = clientIp.VPNIP;
                                 _appParameters = new AppParameters();
-                                _appParameters.UserType = _clsWinRENBELIXParameters.UserType;
-                                _appParameters.FinancialYear = _clsWinRENBELIXParameters.FinancialYear;
-                                _appParameters.UserFullName = _clsWinRENBELIXParameters.UserFullName;
-                                _appParameters.UserName = _clsWinRENBELIXParameters.UserName;
-                                _appParameters.UserID = _clsWinRENBELIXParameters.UserId;
-                                _appParameters.VersionNumber = _clsWinRENBELIXParameters.VersionNumber;
-                                _clsWinRENBELIXParameters.Hash512 = Convert.FromBase64String(_clsWinRENBELIXParameters.Hash5);
-                                if (Path.GetExtension(_clsWinRENBELIXParameters.FileName).Trim().ToLower() == ".pdf")
+                                _appParameters.UserType = winRenbelixParameters.UserType;
+                                _appParameters.FinancialYear = winRenbelixParameters.FinancialYear;
+                                _appParameters.UserFullName = winRenbelixParameters.UserFullName;
+                                _appParameters.UserName = winRenbelixParameters.UserName;
+                                _appParameters.UserID = winRenbelixParameters.UserId;
+                                _appParameters.VersionNumber = winRenbelixParameters.VersionNumber;
+                                winRenbelixParameters.Hash512 = Convert.FromBase64String(winRenbelixParameters.Hash5);
+                                if (Path.GetExtension(winRenbelixParameters.FileName).Trim().ToLower() == ".pdf")
                                 {
-                                    _clsWinRENBELIXParameters.FileBytes = Convert.FromBase64String(_clsWinRENBELIXParameters.PDFFileBytes);
-                                    _clsWinRENBELIXParameters.FolderName = _clsWinRENBELIXParameters.FolderName;
-                                    _clsWinRENBELIXParameters.FileName = _clsWinRENBELIXParameters.FileName;
-                                    _clsWinRENBELIXParameters.PDFFileActualName = _clsWinRENBELIXParameters.PDFFileActualName;
+                                    winRenbelixParameters.FileBytes = Convert.FromBase64String(winRenbelixParameters.PDFFileBytes);
+                                    winRenbelixParameters.FolderName = winRenbelixParameters.FolderName;
+                                    winRenbelixParameters.FileName = winRenbelixParameters.FileName;
+                                    winRenbelixParameters.PDFFileActualName = winRenbelixParameters.PDFFileActualName;
                                 }
 
                                 SetUserDetails(_appParameters);
@@ -145,22 +144,22 @@ namespace RENBELIX.UI.WinFormsApp
                                 this.Focus();
                                 this.BringToFront();
                                 TopMost = false;
-                                tabPage3.Text = _clsWinRENBELIXParameters.TabName;
-                                int textLength = _clsWinRENBELIXParameters.ActionName.Length;
-                                int textdSize = (textLength * 9) + 30;
+                                tabPage3.Text = winRenbelixParameters.TabName;
+                                int textLength = winRenbelixParameters.ActionName.Length;
+                                int buttonWidth = (textLength * 9) + 30;
                                 btnAction.Text = textBox1.Text;
-                                btnAction.Location = new Point((this.Width - (textdSize + 60)), btnAction.Location.Y);
-                                btnAction.Size = new Size(textdSize, 33);
-                                btnAction.Text = _clsWinRENBELIXParameters.ActionName;
+                                btnAction.Location = new Point((this.Width - (buttonWidth + 60)), btnAction.Location.Y);
+                                btnAction.Size = new Size(buttonWidth, 33);
+                                btnAction.Text = winRenbelixParameters.ActionName;
                                 btnAction.Visible = true;
 
-                                DisplayInformation(_clsWinRENBELIXParameters);
-                                this._clsWinRENBELIXParameters = _clsWinRENBELIXParameters;
+                                DisplayInformation(winRenbelixParameters);
+                                this._clsWinRENBELIXParameters = winRenbelixParameters;
                                 X509Certificate2 userCertificate = new X509Certificate2();
-                                var LoadCertificateData = LoadCertificate(this._clsWinRENBELIXParameters.RenbelixSerialNumber);
-                                if (LoadCertificateData.IsCertLoad)
+                                var certificateData = LoadCertificate(this._clsWinRENBELIXParameters.RenbelixSerialNumber);
+                                if (certificateData.IsCertLoad)
                                 {
-                                    userCertificate = LoadCertificateData.certificate;
+                                    userCertificate = certificateData.certificate;
                                     SetIssuerDetails(userCertificate);
                                 }
                                 else
@@ -211,7 +210,6 @@ namespace RENBELIX.UI.WinFormsApp
                 HttpWebRequest Req = (HttpWebRequest)WebRequest.Create(_appParameters.BaseAddress + "RENBELIXEnroll/GetPurpose");
                 try
                 {
-                    RequestManager requestManager = new RequestManager();
                     Req.Method = "POST";
                     Req.ContentType = "application/x-www-form-urlencoded";
                     Req.UserAgent = "Mozilla/5.0 (compatible; MSIE 9.0; Windows NT 7.1; Trident/5.0)";
@@ -222,13 +220,13 @@ namespace RENBELIX.UI.WinFormsApp
                     swClient.Write(Data);
                     swClient.Close();
                     
-                    StreamReader srmyResponse = new StreamReader(Req.GetResponse().GetResponseStream());
-                    String val = srmyResponse.ReadToEnd();
-                    JObject files = JObject.Parse(val);
-                    JObject jObject_ = (JObject)JsonConvert.DeserializeObject(val);
-                    if (!string.IsNullOrEmpty(jObject_["PurposeList"].Value<string>()))
+                    StreamReader responseReader = new StreamReader(Req.GetResponse().GetResponseStream());
+                    String responseText = responseReader.ReadToEnd();
+                    JObject parsedResponse = JObject.Parse(responseText);
+                    JObject responseJson = (JObject)JsonConvert.DeserializeObject(responseText);
+                    if (!string.IsNullOrEmpty(responseJson["PurposeList"].Value<string>()))
                     {
-                        string Purposes = jObject_["PurposeList"].Value<string>();
+                        string Purposes = responseJson["PurposeList"].Value<string>();
                         var PurposeSerializer = new JavaScriptSerializer();
                         Purposes = Purposes.Substring(6);
                         Purposes = Purposes.Substring(0, Purposes.Length - 1);
@@ -249,7 +247,6 @@ namespace RENBELIX.UI.WinFormsApp
                 HttpWebRequest Req = (HttpWebRequest)WebRequest.Create(renbeLixEnroll.UserDetails[0].PurposeApiBaseAdress);
                 try
                 {
-                    RequestManager requestManager = new RequestManager();
                     Req.Method = "POST";
                     Req.ContentType = "application/x-www-form-urlencoded";
                     Req.UserAgent = "Mozilla/5.0 (compatible; MSIE 9.0; Windows NT 7.1; Trident/5.0)";
@@ -260,13 +257,13 @@ namespace RENBELIX.UI.WinFormsApp
                     swClient.Write(Data);
                     swClient.Close();
 
-                    StreamReader srmyResponse = new StreamReader(Req.GetResponse().GetResponseStream());
-                    String val = srmyResponse.ReadToEnd();
-                    JObject files = JObject.Parse(val);
-                    JObject jObject_ = (JObject)JsonConvert.DeserializeObject(val);
-                    if (!string.IsNullOrEmpty(jObject_["PurposeList"].Value<string>()))
+                    StreamReader responseReader = new StreamReader(Req.GetResponse().GetResponseStream());
+                    String responseText = responseReader.ReadToEnd();
+                    JObject parsedResponse = JObject.Parse(responseText);
+                    JObject responseJson = (JObject)JsonConvert.DeserializeObject(responseText);
+                    if (!string.IsNullOrEmpty(responseJson["PurposeList"].Value<string>()))
                     {
-                        string Purposes = jObject_["PurposeList"].Value<string>();
+                        string Purposes = responseJson["PurposeList"].Value<string>();
                         var PurposeSerializer = new JavaScriptSerializer();
                         Purposes = Purposes.Substring(6);
                         Purposes = Purposes.Substring(0, Purposes.Length - 1);
@@ -300,22 +297,22 @@ namespace RENBELIX.UI.WinFormsApp
         }
         public void OnNext(AppParameters value)
         {
-            AppParameters _appParameters = new AppParameters();
+            AppParameters appParameters = new AppParameters();
             var clientIp = GetLocalIPAddress();
-            _appParameters.WinClientIP = (clientIp.IPAddress);
-            _appParameters.MACAddress = clientIp.MACAddress;
-            _appParameters.VPNIP = clientIp.VPNIP;
+            appParameters.WinClientIP = (clientIp.IPAddress);
+            appParameters.MACAddress = clientIp.MACAddress;
+            appParameters.VPNIP = clientIp.VPNIP;
             if (!string.IsNullOrEmpty(value.ModuleName))
             {
                 if (CustomClass.Decrypt(value.ModuleName).ToLower().Trim() == "dscdigitalsignaturesignatory")
                 {
                     if (!string.IsNullOrEmpty(value.ModuleName) && !string.IsNullOrEmpty(value.UserDetails))
                     {
-                        string[] Data1 = CustomClass.Decrypt(value.UserDetails).Split(':');
+                        string[] requestDetails = CustomClass.Decrypt(value.UserDetails).Split(':');
                         clsGetRequestData getRequestData = new clsGetRequestData();
-                        getRequestData.RequestID = Convert.ToInt32(Data1[1]);
-                        getRequestData.SessionID = Data1[0];
-                        string url = Data1[2] + ":" + Data1[3] + ":" + Data1[4];
+                        getRequestData.RequestID = Convert.ToInt32(requestDetails[1]);
+                        getRequestData.SessionID = requestDetails[0];
+                        string url = requestDetails[2] + ":" + requestDetails[3] + ":" + requestDetails[4];
                         HttpClient client = new HttpClient();
                         var Serializer = new JavaScriptSerializer();
                         string serializeJson = Serializer.Serialize(getRequestData);
@@ -336,42 +333,42 @@ namespace RENBELIX.UI.WinFormsApp
                         }
                         if (renbeLixBatchSign != null)
                         {
-                            _appParameters.UserID = Convert.ToInt32(renbeLixBatchSign.RenbelixBatchUserdetails[0].UserId);
-                            _appParameters.UserName = renbeLixBatchSign.RenbelixBatchUserdetails[0].UserName;
-                            _appParameters.UserFullName = renbeLixBatchSign.RenbelixBatchUserdetails[0].UserFullName;
-                            _appParameters.UserTypeID = Convert.ToInt32(renbeLixBatchSign.RenbelixBatchUserdetails[0].UserTypeId);
-                            _appParameters.UserType = renbeLixBatchSign.RenbelixBatchUserdetails[0].UserType;
-                            _appParameters.FinancialYear = renbeLixBatchSign.RenbelixBatchUserdetails[0].FinancialYear;
-                            _appParameters.VersionNumber = renbeLixBatchSign.RenbelixBatchUserdetails[0].VersionNumber;
-                            _appParameters.EnrollFileName = renbeLixBatchSign.RenbelixBatchUserdetails[0].EnrollFileName;
+                            appParameters.UserID = Convert.ToInt32(renbeLixBatchSign.RenbelixBatchUserdetails[0].UserId);
+                            appParameters.UserName = renbeLixBatchSign.RenbelixBatchUserdetails[0].UserName;
+                            appParameters.UserFullName = renbeLixBatchSign.RenbelixBatchUserdetails[0].UserFullName;
+                            appParameters.UserTypeID = Convert.ToInt32(renbeLixBatchSign.RenbelixBatchUserdetails[0].UserTypeId);
+                            appParameters.UserType = renbeLixBatchSign.RenbelixBatchUserdetails[0].UserType;
+                            appParameters.FinancialYear = renbeLixBatchSign.RenbelixBatchUserdetails[0].FinancialYear;
+                            appParameters.VersionNumber = renbeLixBatchSign.RenbelixBatchUserdetails[0].VersionNumber;
+                            appParameters.EnrollFileName = renbeLixBatchSign.RenbelixBatchUserdetails[0].EnrollFileName;
                             string[] CertData = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].CertSerialNumber_renbelix).Split(':');
-                            _appParameters.CertSerialNumber = CertData[0].ToString();
-                            _appParameters.RENBELIXOwnerName = CertData[1].ToString();
-                            _appParameters.SessionId = CertData[2].ToString();
-                            _appParameters.InputFilePath = renbeLixBatchSign.RenbelixBatchUserdetails[0].InputFilePath_renbelix;
-                            _appParameters.ModuleName = CustomClass.Decrypt(value.ModuleName);
-                            _appParameters.SampleXML = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].SampleXml_renbelix);
-                            _appParameters.BatchID = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].BatchID_renbelix);
-                            _appParameters.FileID = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].FileID_renbelix);
-                            _appParameters.HashData = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHashData));
+                            appParameters.CertSerialNumber = CertData[0].ToString();
+                            appParameters.RENBELIXOwnerName = CertData[1].ToString();
+                            appParameters.SessionId = CertData[2].ToString();
+                            appParameters.InputFilePath = renbeLixBatchSign.RenbelixBatchUserdetails[0].InputFilePath_renbelix;
+                            appParameters.ModuleName = CustomClass.Decrypt(value.ModuleName);
+                            appParameters.SampleXML = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].SampleXml_renbelix);
+                            appParameters.BatchID = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].BatchID_renbelix);
+                            appParameters.FileID = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].FileID_renbelix);
+                            appParameters.HashData = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHashData));
                             string[] Status = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].Status_renbelix).Split('/');
-                            _appParameters.StatusID = Status[0];
-                            _appParameters.Status = Status[1];
+                            appParameters.StatusID = Status[0];
+                            appParameters.Status = Status[1];
                             string[] UserType = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].UserType_renbelix).Split(':');
-                            _appParameters.UserType = UserType[0];
-                            _appParameters.BatchNumber = UserType[1];
-                            _appParameters.SignatoryLevel = UserType[2];
-                            _appParameters.BatchDate = UserType[3];
-                            _appParameters.ClientIP = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].ClientIP_renbelix);
-                            _appParameters.OutputFilePath = renbeLixBatchSign.RenbelixBatchUserdetails[0].RenbelixApiBaseAdress;
-                            _appParameters.Hash256 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash2));
-                            _appParameters.Hash512 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash5));
-                            _appParameters.Numberbills = renbeLixBatchSign.RenbelixBatchUserdetails[0].Numberbills;
-                            _appParameters.NetTotalAmnt = renbeLixBatchSign.RenbelixBatchUserdetails[0].TotalNetAmnt;
-                            _appParameters.PurposeType = "RENBELIX Batch";
-                            _appParameters.renbelixBatchData = renbeLixBatchSign;
+                            appParameters.UserType = UserType[0];
+                            appParameters.BatchNumber = UserType[1];
+                            appParameters.SignatoryLevel = UserType[2];
+                            appParameters.BatchDate = UserType[3];
+                            appParameters.ClientIP = CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].ClientIP_renbelix);
+                            appParameters.OutputFilePath = renbeLixBatchSign.RenbelixBatchUserdetails[0].RenbelixApiBaseAdress;
+                            appParameters.Hash256 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash2));
+                            appParameters.Hash512 = Convert.FromBase64String(CustomClass.Decrypt(renbeLixBatchSign.RenbelixBatchUserdetails[0].StrHash5));
+                            appParameters.Numberbills = renbeLixBatchSign.RenbelixBatchUserdetails[0].Numberbills;
+                            appParameters.NetTotalAmnt = renbeLixBatchSign.RenbelixBatchUserdetails[0].TotalNetAmnt;
+                            appParameters.PurposeType = "RENBELIX Batch";
+                            appParameters.renbelixBatchData = renbeLixBatchSign;
                             Control.CheckForIllegalCrossThreadCalls = false;
-                            this._appParameters = _appParameters;
+                            this._appParameters = appParameters;
                             SetUserDetails(this._appParameters);
                             Thread th = new Thread(() => 
                             {
@@ -397,10 +394,10 @@ namespace RENBELIX.UI.WinFormsApp
                 {
                     if (!string.IsNullOrEmpty(value.ModuleName) && !string.IsNullOrEmpty(value.UserDetails) && !string.IsNullOrEmpty(value.BaseAddress))
                     {
-                        string[] Data1 = CustomClass.Decrypt(value.UserDetails).Split(':');
+                        string[] requestDetails = CustomClass.Decrypt(value.UserDetails).Split(':');
                         clsGetRequestData getRequestData = new clsGetRequestData();
-                        getRequestData.RequestID = Convert.ToInt32(Data1[1]);
-                        getRequestData.SessionID = Data1[0];
+                        getRequestData.RequestID = Convert.ToInt32(requestDetails[1]);
+                        getRequestData.SessionID = requestDetails[0];
                         string url = CustomClass.Decrypt(value.BaseAddress);
                         HttpClient client = new HttpClient();
                         var Serializer = new JavaScriptSerializer();
@@ -423,19 +420,19 @@ namespace RENBELIX.UI.WinFormsApp
                         {
                             try
                             {
-                                _appParameters.UserID = Convert.ToInt32(renbeLixEnroll.UserDetails[0].UserId);
-                                _appParameters.UserName = renbeLixEnroll.UserDetails[0].UserName;
-                                _appParameters.UserFullName = renbeLixEnroll.UserDetails[0].UserFullName;
-                                _appParameters.UserTypeID = Convert.ToInt32(renbeLixEnroll.UserDetails[0].UserTypeId);
-                                _appParameters.UserType = renbeLixEnroll.UserDetails[0].UserType;
-                                _appParameters.FinancialYear = renbeLixEnroll.UserDetails[0].FinancialYear;
-                                _appParameters.VersionNumber = renbeLixEnroll.UserDetails[0].VersionNumber;
-                                _appParameters.SessionId = renbeLixEnroll.UserDetails[0].SessionID;
-                                _appParameters.BaseAddress = renbeLixEnroll.UserDetails[0].EnrollmentApiBaseAdress;
-                                _appParameters.OutputFilePath = renbeLixEnroll.UserDetails[0].SignedXmlPath;
-                                _appParameters.PurposeType = "RENBELIX Enrollment";
+                                appParameters.UserID = Convert.ToInt32(renbeLixEnroll.UserDetails[0].UserId);
+                                appParameters.UserName = renbeLixEnroll.UserDetails[0].UserName;
+                                appParameters.UserFullName = renbeLixEnroll.UserDetails[0].UserFullName;
+                                appParameters.UserTypeID = Convert.ToInt32(renbeLixEnroll.UserDetails[0].UserTypeId);
+                                appParameters.UserType = renbeLixEnroll.UserDetails[0].UserType;
+                                appParameters.FinancialYear = renbeLixEnroll.UserDetails[0].FinancialYear;
+                                appParameters.VersionNumber = renbeLixEnroll.UserDetails[0].VersionNumber;
+                                appParameters.SessionId = renbeLixEnroll.UserDetails[0].SessionID;
+                                appParameters.BaseAddress = renbeLixEnroll.UserDetails[0].EnrollmentApiBaseAdress;
+                                appParameters.OutputFilePath = renbeLixEnroll.UserDetails[0].SignedXmlPath;
+                                appParameters.PurposeType = "RENBELIX Enrollment";
                                 Control.CheckForIllegalCrossThreadCalls = false;
-                                this._appParameters = _appParameters;
+                                this._appParameters = appParameters;
                             }
                             catch (Exception ex)
                             {
@@ -477,29 +474,29 @@ namespace RENBELIX.UI.WinFormsApp
 
                     try
                     {
-                        HttpResponseMessage _res = client.PostAsync(value.OutputFilePath, contents).Result;
-                        if (_res.IsSuccessStatusCode)
+                        HttpResponseMessage response = client.PostAsync(value.OutputFilePath, contents).Result;
+                        if (response.IsSuccessStatusCode)
                         {
-                            clsWinRENBELIX _clsWinRENBELIXParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(_res.Content.ReadAsStringAsync().Result);
+                            clsWinRENBELIX winRenbelixParameters = new JavaScriptSerializer { MaxJsonLength = 999999999 }.Deserialize<clsWinRENBELIX>(response.Content.ReadAsStringAsync().Result);
                             clientIp = GetLocalIPAddress();
-                            _clsWinRENBELIXParameters.WinClientIP = (clientIp.IPAddress);
-                            _clsWinRENBELIXParameters.MACAddress = clientIp.MACAddress;
-                            _clsWinRENBELIXParameters.VPNIP = clientIp.VPNIP;
+                            winRenbelixParameters.WinClientIP = (clientIp.IPAddress);
+                            winRenbelixParameters.MACAddress = clientIp.MACAddress;
+                            winRenbelixParameters.VPNIP = clientIp.VPNIP;
                             this._appParameters = new AppParameters();
-                            this._appParameters.UserType = _clsWinRENBELIXParameters.UserType;
-                            this._appParameters.FinancialYear = _clsWinRENBELIXParameters.FinancialYear;
-                            this._appParameters.UserFullName = _clsWinRENBELIXParameters.UserFullName;
-                            this._appParameters.UserName = _clsWinRENBELIXParameters.UserName;
-                            this._appParameters.VersionNumber = _clsWinRENBELIXParameters.VersionNumber;
-                            _clsWinRENBELIXParameters.Hash512 = Convert.FromBase64String(_clsWinRENBELIXParameters.Hash5);
-                            if (Path.GetExtension(_clsWinRENBELIXParameters.FileName).Trim().ToLower() == ".pdf")
+                            this._appParameters.UserType = winRenbelixParameters.UserType;
+                            this._appParameters.FinancialYear = winRenbelixParameters.FinancialYear;
+                            this._appParameters.UserFullName = winRenbelixParameters.UserFullName;
+                            this._appParameters.UserName = winRenbelixParameters.UserName;
+                            this._appParameters.VersionNumber = winRenbelixParameters.VersionNumber;
+                            winRenbelixParameters.Hash512 = Convert.FromBase64String(winRenbelixParameters.Hash5);
+                            if (Path.GetExtension(winRenbelixParameters.FileName).Trim().ToLower() == ".pdf")
                             {
-                                _clsWinRENBELIXParameters.FileBytes = Convert.FromBase64String(_clsWinRENBELIXParameters.PDFFileBytes);
-                                _clsWinRENBELIXParameters.FolderName = _clsWinRENBELIXParameters.FolderName;
-                                _clsWinRENBELIXParameters.FileName = _clsWinRENBELIXParameters.FileName;
-                                _clsWinRENBELIXParameters.PDFFileActualName = _clsWinRENBELIXParameters.PDFFileActualName;
+                                winRenbelixParameters.FileBytes = Convert.FromBase64String(winRenbelixParameters.PDFFileBytes);
+                                winRenbelixParameters.FolderName = winRenbelixParameters.FolderName;
+                                winRenbelixParameters.FileName = winRenbelixParameters.FileName;
+                                winRenbelixParameters.PDFFileActualName = winRenbelixParameters.PDFFileActualName;
                             }
-                            Thread newThread1 = new Thread(delegate ()
+                            Thread displayThread = new Thread(delegate ()
                             {
                                 tabDigitalFileInfo.Invoke(new MethodInvoker(()=> 
                                 {
@@ -511,20 +508,20 @@ namespace RENBELIX.UI.WinFormsApp
                                     this.Focus();
                                     this.BringToFront();
                                     TopMost = false;
-                                    tabPage3.Text = _clsWinRENBELIXParameters.TabName;
-                                    int textLength = _clsWinRENBELIXParameters.ActionName.Length;
-                                    int textdSize = (textLength * 9) + 30;
+                                    tabPage3.Text = winRenbelixParameters.TabName;
+                                    int textLength = winRenbelixParameters.ActionName.Length;
+                                    int buttonWidth = (textLength * 9) + 30;
                                     btnAction.Text = textBox1.Text;
-                                    btnAction.Location = new Point((this.Width - (textdSize + 60)), btnAction.Location.Y);
-                                    btnAction.Size = new Size(textdSize, 33);
-                                    btnAction.Text = _clsWinRENBELIXParameters.ActionName;
+                                    btnAction.Location = new Point((this.Width - (buttonWidth + 60)), btnAction.Location.Y);
+                                    btnAction.Size = new Size(buttonWidth, 33);
+                                    btnAction.Text = winRenbelixParameters.ActionName;
                                     btnAction.Visible = true;
                                 }));
                             });
-                            newThread1.Start();
+                            displayThread.Start();
 
-                            DisplayInformation(_clsWinRENBELIXParameters);
-                            this._clsWinRENBELIXParameters = _clsWinRENBELIXParameters;
+                            DisplayInformation(winRenbelixParameters);
+                            this._clsWinRENBELIXParameters = winRenbelixParameters;
                         }
                         else
                         {

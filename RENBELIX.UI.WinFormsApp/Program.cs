@@ -31,7 +31,7 @@ namespace RENBELIX.UI.WinFormsApp
         private static Mutex mutex;
 
         [DllImport("user32.dll", EntryPoint = "MessageBox", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern int MessageBox(IntPtr hwnd, string ipText, string lpCaption, uint uTtype);
+        private static extern int MessageBox(IntPtr hwnd, string lpText, string lpCaption, uint uType);
 
         [STAThread]
         static void Main(string[] args)
@@ -41,40 +41,40 @@ namespace RENBELIX.UI.WinFormsApp
 
             AppParameters objAppParameters = new AppParameters();
             clsWinRENBELIX objwin = new clsWinRENBELIX();
-            string[] strArr = null;
+            string[] launchArgs = null;
 
             if (args.Length != 0)
             {
                 string startInfo = args[0].Replace("DSCSETUP:launch%5E","").ToString();
                 string url = startInfo.Replace("%5E", "^");
                 string[] arrsplit = url.Split('^');
-                strArr = new string[arrsplit.Length - 1];
-                Array.Copy(arrsplit, 1, strArr, 0, strArr.Length);
+                launchArgs = new string[arrsplit.Length - 1];
+                Array.Copy(arrsplit, 1, launchArgs, 0, launchArgs.Length);
 
                 string Message= string.Empty;
-                if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "dscdigitalsignaturesignatory")
+                if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "dscdigitalsignaturesignatory")
                 {
-                    string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                    string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                     Message = "RENBELIX utility already running. You can not proceed RENBELIX Batch";
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "enroll digital signature")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "enroll digital signature")
                 {
-                    string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                    string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                     Message = "RENBELIX utility already running. You can not proceed RENBELIX Enrollment";
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "ebill pdf sign")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "ebill pdf sign")
                 {
-                    string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                    string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                     Message = "RENBELIX utility already running. You can not proceed Ebill Sign";
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "pension digital sign")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "pension digital sign")
                 {
-                    string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                    string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                     Message = "RENBELIX utility already running. You can not proceed Pension Digital Sign";
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "multiple pdf sign")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "multiple pdf sign")
                 {
-                    string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                    string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                     Message = "RENBELIX utility already running. You can not proceed Ebill Sign!";
                 }
                 else
@@ -104,22 +104,22 @@ namespace RENBELIX.UI.WinFormsApp
                 objAppParameters.VPNIP = VPNIP;
                 objAppParameters.WindowUserID = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
 
-                if (strArr.Length != 0)
+                if (launchArgs.Length != 0)
                 {
-                if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "dscdigitalsignaturesignatory")
+                if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "dscdigitalsignaturesignatory")
                 {
 
-                    if (!string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]))
+                    if (!string.IsNullOrEmpty(launchArgs[0]) && !string.IsNullOrEmpty(launchArgs[1]))
                     {
                         RENBELIXBatchSign obj = null;
 
-                            objAppParameters.ModuleName = CustomClass.Decrypt(strArr[0]);
-                            string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                            objAppParameters.ModuleName = CustomClass.Decrypt(launchArgs[0]);
+                            string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                             clsGetRequestData getapidata = new clsGetRequestData();
-                            getapidata.RequestID = Convert.ToInt32(strSplitArray[1]);
-                            getapidata.SessionID = strSplitArray[0];
+                            getapidata.RequestID = Convert.ToInt32(requestDetails[1]);
+                            getapidata.SessionID = requestDetails[0];
 
-                            string baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
+                            string baseUrl = string.Join(":", requestDetails.Skip(2).Take(2));
 
                         HttpClient client = new HttpClient();
                             var json = new JavaScriptSerializer().Serialize(getapidata);
@@ -265,15 +265,15 @@ namespace RENBELIX.UI.WinFormsApp
                             }
                     }
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "enroll digital signature")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "enroll digital signature")
                 {
-                    if (!string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]) && !string.IsNullOrEmpty(strArr[2]))
+                    if (!string.IsNullOrEmpty(launchArgs[0]) && !string.IsNullOrEmpty(launchArgs[1]) && !string.IsNullOrEmpty(launchArgs[2]))
                     {
-                        string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                        string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                         clsGetRequestData getapidata = new clsGetRequestData();
-                        getapidata.RequestID = Convert.ToInt32(strSplitArray[1]);
-                        getapidata.SessionID = strSplitArray[0];
-                        string baseUrl = CustomClass.Decrypt(strArr[2]); 
+                        getapidata.RequestID = Convert.ToInt32(requestDetails[1]);
+                        getapidata.SessionID = requestDetails[0];
+                        string baseUrl = CustomClass.Decrypt(launchArgs[2]); 
                         HttpClient client = new HttpClient();
 
                             RENBELIXEnroll obj = null;
@@ -312,7 +312,7 @@ namespace RENBELIX.UI.WinFormsApp
 
                                     objAppParameters.OutputFilePath = obj.UserDetails[0].SignedXmlPath;
                                     objAppParameters.PurposeType = "RENBELIX Enrollment";
-                                    objAppParameters.ModuleName = CustomClass.Decrypt(strArr[0]);
+                                    objAppParameters.ModuleName = CustomClass.Decrypt(launchArgs[0]);
                                     objAppParameters.renbelixEnrollData = obj;
 
                                 }
@@ -323,18 +323,18 @@ namespace RENBELIX.UI.WinFormsApp
                             }
                     }
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "ebill pdf sign")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "ebill pdf sign")
                 {
-                    if (!string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]))
+                    if (!string.IsNullOrEmpty(launchArgs[0]) && !string.IsNullOrEmpty(launchArgs[1]))
                     {
-                        string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                        string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                         clsGetRequestData getapidata = new clsGetRequestData();
-                        getapidata.RequestID = Convert.ToInt32(strSplitArray[1]);
-                        getapidata.SessionID = strSplitArray[0];
+                        getapidata.RequestID = Convert.ToInt32(requestDetails[1]);
+                        getapidata.SessionID = requestDetails[0];
                             string baseUrl = string.Empty;
-                            if(strSplitArray.Length == 3 || strSplitArray.Length == 4)
+                            if(requestDetails.Length == 3 || requestDetails.Length == 4)
                             {
-                                baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
+                                baseUrl = string.Join(":", requestDetails.Skip(2).Take(2));
                             }                        
                             HttpClient client = new HttpClient();
                         EbillSign obj = null;
@@ -372,7 +372,7 @@ namespace RENBELIX.UI.WinFormsApp
 
                                         objAppParameters.SessionId = obj.EbillUserDetails[0].SessionID;
                                         objAppParameters.OutputFilePath = obj.EbillUserDetails[0].EsignInputLocation;
-                                        objAppParameters.ModuleName = CustomClass.Decrypt(strArr[0]);
+                                        objAppParameters.ModuleName = CustomClass.Decrypt(launchArgs[0]);
                                         objAppParameters.ebillSign = obj;
                                     }
                                     else
@@ -387,18 +387,18 @@ namespace RENBELIX.UI.WinFormsApp
                         }
                     }
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "pension digital sign")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "pension digital sign")
                 {
-                    if (!string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]))
+                    if (!string.IsNullOrEmpty(launchArgs[0]) && !string.IsNullOrEmpty(launchArgs[1]))
                     {
-                        string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                        string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                         clsGetRequestData getapidata = new clsGetRequestData();
-                        getapidata.RequestID = Convert.ToInt32(strSplitArray[1]);
-                        getapidata.SessionID = strSplitArray[0];
+                        getapidata.RequestID = Convert.ToInt32(requestDetails[1]);
+                        getapidata.SessionID = requestDetails[0];
                             string baseUrl = string.Empty;
-                            if (strSplitArray.Length == 3 || strSplitArray.Length == 4)
+                            if (requestDetails.Length == 3 || requestDetails.Length == 4)
                             {
-                                baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
+                                baseUrl = string.Join(":", requestDetails.Skip(2).Take(2));
                             }
                             HttpClient client = new HttpClient();
                             PPOSign obj = null;
@@ -437,7 +437,7 @@ namespace RENBELIX.UI.WinFormsApp
                                         objAppParameters.UtilityVersion = obj.PensionUserDetails[0].VersionNumber;
 
                                         objAppParameters.SessionId = obj.PensionUserDetails[0].SessionID;
-                                        objAppParameters.ModuleName = CustomClass.Decrypt(strArr[0]);
+                                        objAppParameters.ModuleName = CustomClass.Decrypt(launchArgs[0]);
                                         objAppParameters.eppoSign = obj;
                                     }
                                     else
@@ -452,18 +452,18 @@ namespace RENBELIX.UI.WinFormsApp
                             }
                         }
                 }
-                else if (CustomClass.Decrypt(strArr[0]).ToLower().Trim() == "multiple pdf sign")
+                else if (CustomClass.Decrypt(launchArgs[0]).ToLower().Trim() == "multiple pdf sign")
                 {
-                    if (!string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]))
+                    if (!string.IsNullOrEmpty(launchArgs[0]) && !string.IsNullOrEmpty(launchArgs[1]))
                     {
-                        string[] strSplitArray = CustomClass.Decrypt(strArr[1]).Split(':');
+                        string[] requestDetails = CustomClass.Decrypt(launchArgs[1]).Split(':');
                         clsGetRequestData getapidata = new clsGetRequestData();
-                        getapidata.RequestID = Convert.ToInt32(strSplitArray[1]);
-                        getapidata.SessionID = strSplitArray[0];
+                        getapidata.RequestID = Convert.ToInt32(requestDetails[1]);
+                        getapidata.SessionID = requestDetails[0];
                             string baseUrl = string.Empty;
-                            if (strSplitArray.Length == 3 || strSplitArray.Length == 4)
+                            if (requestDetails.Length == 3 || requestDetails.Length == 4)
                             {
-                                baseUrl = string.Join(":", strSplitArray.Skip(2).Take(2));
+                                baseUrl = string.Join(":", requestDetails.Skip(2).Take(2));
                             }
                             HttpClient client = new HttpClient();
                             EbillSign obj = null;
@@ -501,7 +501,7 @@ namespace RENBELIX.UI.WinFormsApp
                                         objAppParameters.UtilityVersion = obj.EbillUserDetails[0].VersionNumber;
                                         objAppParameters.SessionId = obj.EbillUserDetails[0].SessionID;
                                         objAppParameters.OutputFilePath = obj.EbillUserDetails[0].EsignInputLocation; 
-                                        objAppParameters.ModuleName = CustomClass.Decrypt(strArr[0]);
+                                        objAppParameters.ModuleName = CustomClass.Decrypt(launchArgs[0]);
                                         objAppParameters.ebillSign = obj;
                                 }
                                     else
@@ -518,10 +518,10 @@ namespace RENBELIX.UI.WinFormsApp
                 }
                 else
                 {
-                    objAppParameters.ModuleName = CustomClass.Decrypt(strArr[0]);
-                    objAppParameters.SessionId = CustomClass.Decrypt(strArr[1]);
-                    objAppParameters.RequestID = CustomClass.Decrypt(strArr[2]);
-                    objAppParameters.BaseAddress = CustomClass.Decrypt(strArr[3]);
+                    objAppParameters.ModuleName = CustomClass.Decrypt(launchArgs[0]);
+                    objAppParameters.SessionId = CustomClass.Decrypt(launchArgs[1]);
+                    objAppParameters.RequestID = CustomClass.Decrypt(launchArgs[2]);
+                    objAppParameters.BaseAddress = CustomClass.Decrypt(launchArgs[3]);
                 }
 
                 }
@@ -646,10 +646,10 @@ namespace RENBELIX.UI.WinFormsApp
                             {
                                 if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
                                 {
-                                    var SplitClientIPAddress = ClientIP.Split(',').Where(vnd => vnd == ip.ToString()).FirstOrDefault();
+                                    var SplitClientIPAddress = ClientIP.Split(',').Where(localIp => localIp == ip.ToString()).FirstOrDefault();
                                     if (!string.IsNullOrEmpty(SplitClientIPAddress))
                                     {
-                                        ClientIP = string.Join(",", ClientIP.Split(',').Where(vnd => vnd != SplitClientIPAddress));
+                                        ClientIP = string.Join(",", ClientIP.Split(',').Where(localIp => localIp != SplitClientIPAddress));
                                         if (ClientIP.StartsWith(",")) ClientIP = ClientIP.Substring(1);
                                         VPNIP = ip.ToString();
                                         break;
@@ -697,10 +697,10 @@ namespace RENBELIX.UI.WinFormsApp
                 objerror.sessionID = strsessionID;
 
                 string baseUrl = string.Empty;
-                string[] strModuleNames = ApiBaseAdress.Split('/');
-                if (strModuleNames[0].Length > 0 && strModuleNames[2].Length > 0 && strModuleNames[3].Length > 0 && strModuleNames[4].Length > 0)
+                string[] urlParts = ApiBaseAdress.Split('/');
+                if (urlParts[0].Length > 0 && urlParts[2].Length > 0 && urlParts[3].Length > 0 && urlParts[4].Length > 0)
                 {
-                    baseUrl = strModuleNames[0] + "//" + strModuleNames[2] + "/" + strModuleNames[3] + "/" + strModuleNames[4] + "/";
+                    baseUrl = urlParts[0] + "//" + urlParts[2] + "/" + urlParts[3] + "/" + urlParts[4] + "/";
                 }
 
                 baseUrl = baseUrl + "RENBELIXErrorLog/WinErrorLog";

@@ -1,6 +1,0 @@
-namespace RENBELIX.UI.WinFormsApp
-{
-    public class RequestManager
-    {
-    }
-}
